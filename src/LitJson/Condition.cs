@@ -1,0 +1,14 @@
+namespace LitJson
+{
+    /// <summary>
+    /// Where the JSON reader or writer is at this moment.
+    /// </summary>
+    internal enum Condition
+    {
+        InArray,
+        InObject,
+        NotAProperty,
+        Property,
+        Value
+    }
+}
