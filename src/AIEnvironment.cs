@@ -61,6 +61,7 @@ public class AIEnvironment : MonoBehaviour
 		m_InvisibleCovers.Clear();
 		for(int i = 0; i < m_CoverPoints.Length; ++i)
 		{
+			m_CoverPoints[i].Initialize();
 			bool Visible = false;
 			foreach (Mobile _Mobile in m_EnemyMobiles)
 			{

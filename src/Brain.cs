@@ -4,6 +4,11 @@ using System.Collections.Generic;
 [AddComponentMenu("Scripts/AI/Brain")]
 public class Brain : MonoBehaviour, IBrain
 {
+	/// <summary>
+	/// What a state's tick returns while it goes on; any exit is 0 or more.
+	/// </summary>
+	public const int TICK_STATE_CONTINUE = -1;
+
 	Dictionary<IAIState, List<IAIState>> m_Transitions;
 	IAIState m_StartState;
 	IAIState m_CurrentState;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Shared;
 using Network;
 using Shared.Scripts.Common;
 

@@ -36,7 +36,7 @@ public class GUIMessage : GUIWindow
     bool m_Pause;
     
     public static GUIMessage Instantiate( int _Width, int _Height, string _Message,
-                                          bool _Pause, GUIButtonProps[] _Buttons )
+                                          bool _Pause, params GUIButtonProps[] _Buttons )
     {
         GUIMessage message = Utility.CreateObject< GUIMessage >( null, "Message" );
         message.Scale = GUIWrapper.scaleFactor;
@@ -171,7 +171,7 @@ public class GUIMessage : GUIWindow
         }
     }
     
-    void SetPause()
+    protected void SetPause()
     {
         m_Pause = true;
         

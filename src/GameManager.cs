@@ -13,6 +13,7 @@ public class GameManager : MonoBehaviour {
 	private void Awake() {
 		// The last GameManager to wake becomes the instance.
 		instance = this;
+		DontDestroyOnLoad(gameObject);
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		Application.targetFrameRate = 60;
 		Input.multiTouchEnabled = true;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Viewer;
 using Item;
 
 //-----------------------------------------------------------------------------
@@ -10,7 +9,7 @@ public interface IGUICallback
 	/// coordinates.
 	/// </summary>
 	void Button_Mobile();
-	void Button_View( ChangeType _Type );
+	void Button_View( Viewer.ChangeType _Type );
 	void Button_Turn();
 	void Button_Target( Mobile _Target );
 	void Button_UseItem( Item.Item _Item );

@@ -274,6 +274,21 @@ public class MenuMain : MonoBehaviour
             OpenMenuMethod(MenuMethod_Location);
         }
 
+        if (GUI.Button(new Rect(101f, 267f, 355f, 86f), GUIContent.none, GUIStyle.none))
+        { 
+            PlayMenuClick();
+            GameConfig.GameType = GameType.Hotseat;
+            GameConfig.BattleConfig.Seed = DateTime.Now.Millisecond;
+            GameConfig.BattleConfig.Players = new PlayerConfig[]
+            {
+                new PlayerConfig(PlayerType.Tutorial, Connector.instance != null ? Account.instance.Login : "player", TeamBuilder.GenerateTutorialTeam(true)),
+                new PlayerConfig(PlayerType.Dummy, "dummy", TeamBuilder.GenerateTutorialTeam(false))
+            };
+            GameConfig.RandomizeColors();
+            GameConfig.BattleConfig.Level = Array.FindIndex(LevelConfig.Levels, _Level => _Level.Scene == "Tutorial");
+            GameManager.instance.LoadLevel();
+        }
+
         GUI.EndGroup();
     }
     //----------------------------------------------------------------------
@@ -391,7 +406,7 @@ public class MenuMain : MonoBehaviour
         {
             // The server sends both players; only the entry matching this account's id is
             // controlled locally.
-            config.Type = config.PlayerId == Account.instance.Id ? PlayerType.Local : PlayerType.Remote;
+            config.Type = config.PlayerId == Account.instance.Id ? PlayerType.Host : PlayerType.Mirror;
         }
 
         GameConfig.GameType = GameType.Network;

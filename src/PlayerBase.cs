@@ -115,7 +115,7 @@ public abstract class PlayerBase : MonoBehaviour, Action.IAction, IPlayer
     public void LeftTheGame() {
         // Units are destroyed only while the game result is still undecided. The list is copied
         // first because destruction can raise events that remove units from m_UnitsList.
-        if( GameConfig.BattleConfig.Players[m_Team].Result == EGameResult.None ) {
+        if( GameConfig.BattleConfig.Players[m_Team].Result == GameResult.None ) {
             var unitsList = new List<Mobile>(m_UnitsList);
             foreach(Mobile mob in unitsList) {
                 UnityEngine.Object.DestroyImmediate(mob.gameObject);

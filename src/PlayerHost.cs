@@ -20,6 +20,18 @@ public class PlayerHost : PlayerManual
     /// </summary>
     bool m_WaitReq = false;
 
+    static PlayerHost()
+    {
+        // A Vector3 goes into the actions as its x, y and z alone.
+        JsonMapper.RegisterExporter<Vector3>((_Vector, _Writer) => {
+            _Writer.WriteObjectStart();
+            _Writer.WritePropertyName("x"); _Writer.Write(_Vector.x);
+            _Writer.WritePropertyName("y"); _Writer.Write(_Vector.y);
+            _Writer.WritePropertyName("z"); _Writer.Write(_Vector.z);
+            _Writer.WriteObjectEnd();
+        });
+    }
+
     public override bool UpdateAction()
     {
         // A processed server command clears the wait and keeps this player active for that frame.
@@ -52,8 +64,8 @@ public class PlayerHost : PlayerManual
         var data = new JsonData();
         data["Action"] = "MobileMove";
         data["Mobile"] = _Mobile.Serial.Value;
-        data["DstPoint"] = JsonMapper.ToObject( _DstPoint );
-        data["DstView"] = JsonMapper.ToObject ( _DstView );
+        data["DstPoint"] = JsonMapper.ToObject( JsonMapper.ToJson( _DstPoint ) );
+        data["DstView"] = JsonMapper.ToObject ( JsonMapper.ToJson( _DstView ) );
 
         GameClient.instance.Send(new MakeAction( data.ToJson() ));
         m_WaitReq = true;

@@ -191,7 +191,7 @@ public class PlayerTutorial : PlayerManual
                 break;
             case TutorialStage.Stage11:
                 // Waits until the view change finished before placing the dummy.
-                if (Viewer.instance.State == Viewer.StateMode.None)
+                if (Viewer.instance.State == Viewer.StateMode.Free)
                 {
                     m_Stage = TutorialStage.Stage12;
 

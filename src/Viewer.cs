@@ -194,7 +194,7 @@ public class Viewer : MonoBehaviour
         }
     }
 	
-	public void BestLookAtPoint(Vector3 _Target, CameraUtils.TR[][] _Views)
+	public void BestLookAtPoint(Vector3 _Target, params CameraUtils.TR[][] _Views)
     {
 		List<CameraUtils.TR> trs = new List<CameraUtils.TR>();
 		for (int i = 0; i < _Views.Length; ++i)

@@ -35,8 +35,8 @@ namespace Command
                     case "MobileMove":
                         _Player.InnerMobileMove(
                             Mobile.Find((Shared.Scripts.Common.Serial)(int)data["Mobile"]),
-                            LitJson.JsonMapper.ToObject<Vector3>(data["DstPoint"]),
-                            LitJson.JsonMapper.ToObject<Vector3>(data["DstView"]));
+                            LitJson.JsonMapper.ToObject<Vector3>(data["DstPoint"].ToJson()),
+                            LitJson.JsonMapper.ToObject<Vector3>(data["DstView"].ToJson()));
                         return true;
 
                     case "MobileAttack":

@@ -3,19 +3,9 @@ using System.IO;
 using UnityEngine;
 using System.IO.Compression;
 using System.Collections.Generic;
-using Shared.Scripts.Battle.Result;
-using Shared.Scripts.UnitLoadingSystem;
-using Shared.Scripts.Battle.Players;
-using Shared.Scripts.Battle;
-using Shared.Scripts.SpellContainerSystem;
-using Shared.Scripts.Passive;
 using Shared.Scripts.Common;
-using Shared.Scripts.Spell;
-using Shared.Scripts;
 using Command;
 using System.Security.AccessControl;
-using Prime31;
-using Gender = Shared.Scripts.Common.Gender;
 
 namespace Network
 {
