@@ -6,8 +6,6 @@ namespace UnityEngine
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		SolidColor = 2,
-		Depth = 3,
 		Nothing = 4
 	}
 
@@ -34,10 +32,11 @@ namespace UnityEngine
 		{
 			get
 			{
+				// Objects found are alive, active in the hierarchy and in the scene (not prefab assets).
 				foreach (Object o in FindObjectsOfType(typeof(Camera)))
 				{
-					Camera c = o as Camera;
-					if (c != null && c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera")
+					Camera c = (Camera)o;
+					if (c.enabled && c.gameObject.tag == "MainCamera")
 						return c;
 				}
 				return null;

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public static float Max(float _A, float _B) { return _A > _B ? _A : _B; }
 		public static int Max(int _A, int _B) { return _A > _B ? _A : _B; }
 		public static float Sin(float _F) { return (float)Math.Sin(_F); }
-		public static float Cos(float _F) { return (float)Math.Cos(_F); }
 		public static float Sqrt(float _F) { return (float)Math.Sqrt(_F); }
 		public static float Pow(float _F, float _P) { return (float)Math.Pow(_F, _P); }
 		public static float Exp(float _P) { return (float)Math.Exp(_P); }
@@ -28,7 +27,6 @@ namespace UnityEngine
 		public static int CeilToInt(float _F) { return (int)Math.Ceiling(_F); }
 
 		public static float Clamp(float _V, float _Min, float _Max) { return _V < _Min ? _Min : (_V > _Max ? _Max : _V); }
-		public static int Clamp(int _V, int _Min, int _Max) { return _V < _Min ? _Min : (_V > _Max ? _Max : _V); }
 		public static float Clamp01(float _V) { return _V < 0f ? 0f : (_V > 1f ? 1f : _V); }
 
 		/// <summary>_T wrapped into [0, _Length).</summary>

@@ -65,47 +65,38 @@ namespace UnityEngine
 			return m;
 		}
 
-		/// <summary>The inverse (Gauss-Jordan); a singular matrix gives zero.</summary>
+		/// <summary>The inverse (by cofactors); a singular matrix gives zero.</summary>
 		public Matrix4x4 inverse
 		{
 			get
 			{
-				double[,] a = new double[4, 8];
-				for (int r = 0; r < 4; r++)
-				{
-					for (int c = 0; c < 4; c++)
-						a[r, c] = this[r, c];
-					a[r, 4 + r] = 1.0;
-				}
-				for (int c = 0; c < 4; c++)
-				{
-					int p = c;
-					for (int r = c + 1; r < 4; r++)
-						if (Math.Abs(a[r, c]) > Math.Abs(a[p, c]))
-							p = r;
-					if (Math.Abs(a[p, c]) < 1e-12)
-						return new Matrix4x4();
-					for (int k = 0; k < 8; k++)
-					{
-						double t = a[c, k]; a[c, k] = a[p, k]; a[p, k] = t;
-					}
-					double d = a[c, c];
-					for (int k = 0; k < 8; k++)
-						a[c, k] /= d;
-					for (int r = 0; r < 4; r++)
-					{
-						if (r == c)
-							continue;
-						double f = a[r, c];
-						if (f != 0.0)
-							for (int k = 0; k < 8; k++)
-								a[r, k] -= f * a[c, k];
-					}
-				}
+				double a00 = m00, a01 = m01, a02 = m02, a03 = m03, a10 = m10, a11 = m11, a12 = m12, a13 = m13;
+				double a20 = m20, a21 = m21, a22 = m22, a23 = m23, a30 = m30, a31 = m31, a32 = m32, a33 = m33;
+				double b00 = a00 * a11 - a01 * a10, b01 = a00 * a12 - a02 * a10, b02 = a00 * a13 - a03 * a10;
+				double b03 = a01 * a12 - a02 * a11, b04 = a01 * a13 - a03 * a11, b05 = a02 * a13 - a03 * a12;
+				double b06 = a20 * a31 - a21 * a30, b07 = a20 * a32 - a22 * a30, b08 = a20 * a33 - a23 * a30;
+				double b09 = a21 * a32 - a22 * a31, b10 = a21 * a33 - a23 * a31, b11 = a22 * a33 - a23 * a32;
+				double det = b00 * b11 - b01 * b10 + b02 * b09 + b03 * b08 - b04 * b07 + b05 * b06;
 				Matrix4x4 m = new Matrix4x4();
-				for (int r = 0; r < 4; r++)
-					for (int c = 0; c < 4; c++)
-						m[r, c] = (float)a[r, 4 + c];
+				if (Math.Abs(det) < 1e-30)
+					return m;
+				double d = 1.0 / det;
+				m.m00 = (float)((a11 * b11 - a12 * b10 + a13 * b09) * d);
+				m.m01 = (float)((a02 * b10 - a01 * b11 - a03 * b09) * d);
+				m.m02 = (float)((a31 * b05 - a32 * b04 + a33 * b03) * d);
+				m.m03 = (float)((a22 * b04 - a21 * b05 - a23 * b03) * d);
+				m.m10 = (float)((a12 * b08 - a10 * b11 - a13 * b07) * d);
+				m.m11 = (float)((a00 * b11 - a02 * b08 + a03 * b07) * d);
+				m.m12 = (float)((a32 * b02 - a30 * b05 - a33 * b01) * d);
+				m.m13 = (float)((a20 * b05 - a22 * b02 + a23 * b01) * d);
+				m.m20 = (float)((a10 * b10 - a11 * b08 + a13 * b06) * d);
+				m.m21 = (float)((a01 * b08 - a00 * b10 - a03 * b06) * d);
+				m.m22 = (float)((a30 * b04 - a31 * b02 + a33 * b00) * d);
+				m.m23 = (float)((a21 * b02 - a20 * b04 - a23 * b00) * d);
+				m.m30 = (float)((a11 * b07 - a10 * b09 - a12 * b06) * d);
+				m.m31 = (float)((a00 * b09 - a01 * b07 + a02 * b06) * d);
+				m.m32 = (float)((a31 * b01 - a30 * b03 - a32 * b00) * d);
+				m.m33 = (float)((a20 * b03 - a21 * b01 + a22 * b00) * d);
 				return m;
 			}
 		}

@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Random (deterministic: the same seed gives the same sequence).
-using System;
-
 namespace UnityEngine
 {
 	public static class Random

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Vector2.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -18,14 +17,7 @@ namespace UnityEngine
 		public static Vector2 operator +(Vector2 _A, Vector2 _B) { return new Vector2(_A.x + _B.x, _A.y + _B.y); }
 		public static Vector2 operator -(Vector2 _A, Vector2 _B) { return new Vector2(_A.x - _B.x, _A.y - _B.y); }
 		public static Vector2 operator *(Vector2 _A, float _D) { return new Vector2(_A.x * _D, _A.y * _D); }
-		public static Vector2 operator /(Vector2 _A, float _D) { return new Vector2(_A.x / _D, _A.y / _D); }
 
-		public static implicit operator Vector2(Vector3 _V) { return new Vector2(_V.x, _V.y); }
 		public static implicit operator Vector3(Vector2 _V) { return new Vector3(_V.x, _V.y, 0f); }
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
-		}
 	}
 }

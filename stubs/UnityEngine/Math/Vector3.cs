@@ -69,13 +69,6 @@ namespace UnityEngine
 		public static Vector3 operator *(float _D, Vector3 _A) { return new Vector3(_A.x * _D, _A.y * _D, _A.z * _D); }
 		public static Vector3 operator /(Vector3 _A, float _D) { return new Vector3(_A.x / _D, _A.y / _D, _A.z / _D); }
 
-		/// <summary>Equal when closer than 1e-5, as in the engine.</summary>
-		public static bool operator ==(Vector3 _A, Vector3 _B) { return (_A - _B).sqrMagnitude < 9.99999944E-11f; }
-		public static bool operator !=(Vector3 _A, Vector3 _B) { return !(_A == _B); }
-
-		public override bool Equals(object _Other) { return _Other is Vector3 v && x == v.x && y == v.y && z == v.z; }
-		public override int GetHashCode() { return HashCode.Combine(x, y, z); }
-
 		public override string ToString()
 		{
 			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);

@@ -35,10 +35,11 @@ namespace UnityEngine
 		static List<Collider> Colliders(int _LayerMask)
 		{
 			List<Collider> list = new List<Collider>();
+			// Objects found are alive, active in the hierarchy and in the scene (not prefab assets).
 			foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
 			{
-				Collider c = o as Collider;
-				if (c != null && c.enabled && c.gameObject.activeInHierarchy && (_LayerMask & (1 << c.gameObject.layer)) != 0)
+				Collider c = (Collider)o;
+				if (c.enabled && (_LayerMask & (1 << c.gameObject.layer)) != 0)
 					list.Add(c);
 			}
 			return list;

@@ -1,0 +1,139 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading;
+using ConsolePlayer;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one static world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Drives the game as the Player does, in simulated time.
+	/// </summary>
+	public static class Play
+	{
+		/// <summary>
+		/// A fresh start of the program with empty saved settings, run until the login screen.
+		/// </summary>
+		public static void Boot(params string[] _Args)
+		{
+			Boot(Path.GetTempFileName(), _Args);
+		}
+
+		/// <summary>
+		/// A fresh start with the saved settings of _Prefs (a restart keeps them).
+		/// </summary>
+		public static void Boot(string _Prefs, params string[] _Args)
+		{
+			PlayerPrefs.FilePath = _Prefs;
+			Host.Boot(_Args);
+			Host.Advance(1);
+		}
+
+		public static string Screen { get { return Host.Screen(); } }
+		public static string World { get { return Host.World(); } }
+
+		public static void Wait(float _Seconds)
+		{
+			Host.Advance(_Seconds);
+		}
+
+		public static void Tap(float _X, float _Y)
+		{
+			Host.Execute(string.Format("tap {0} {1}", _X, _Y));
+		}
+
+		public static void Type(string _Text)
+		{
+			Host.Execute("type " + _Text);
+		}
+
+		/// <summary>
+		/// The screen rect of the last control drawn whose line holds _Text, null when none.
+		/// </summary>
+		public static Rect? Find(string _Text)
+		{
+			string line = Screen.Split('\n').LastOrDefault(l => l.Contains(_Text));
+			if(line == null) {
+				return null;
+			}
+			Match m = Regex.Match(line, @"\[(-?[\d.]+),(-?[\d.]+),(-?[\d.]+),(-?[\d.]+)\]");
+			Func<int, float> n = i => float.Parse(m.Groups[i].Value, System.Globalization.CultureInfo.InvariantCulture);
+			return new Rect(n(1), n(2), n(3), n(4));
+		}
+
+		/// <summary>
+		/// Taps the middle of the control whose line holds _Text.
+		/// </summary>
+		public static void TapOn(string _Text)
+		{
+			Rect? rect = Find(_Text);
+			Assert.True(rect.HasValue, "not on screen: " + _Text + "\n" + Screen);
+			Tap(rect.Value.x + rect.Value.width / 2, rect.Value.y + rect.Value.height / 2);
+		}
+
+		/// <summary>
+		/// Runs frames until _Condition holds, at most _Seconds of game time; whether it held.
+		/// </summary>
+		public static bool Until(Func<bool> _Condition, float _Seconds)
+		{
+			for(float t = 0; t < _Seconds; t += 0.1f) {
+				if(_Condition()) {
+					return true;
+				}
+				Host.Advance(0.1f);
+			}
+			return _Condition();
+		}
+
+		public static bool UntilShown(string _Text, float _Seconds)
+		{
+			return Until(() => Screen.Contains(_Text), _Seconds);
+		}
+	}
+
+	/// <summary>
+	/// The game server stand-in, started by the test on a free port of 127.0.0.1.
+	/// </summary>
+	public static class Server
+	{
+		public static int Start(params string[] _Args)
+		{
+			int port = FreePort();
+			int http = FreePort();
+			string[] args = new[] { "--port", port.ToString(), "--http-port", http.ToString() }.Concat(_Args).ToArray();
+			Thread thread = new Thread(() => ServerStandIn.Program.Main(args));
+			thread.IsBackground = true;
+			thread.Start();
+			HttpPort = http;
+			for(int i = 0; i < 100; ++i) {
+				try {
+					using(new TcpClient("127.0.0.1", port)) {
+						return port;
+					}
+				} catch(SocketException) {
+					Thread.Sleep(50);
+				}
+			}
+			throw new InvalidOperationException("server stand-in did not start");
+		}
+
+		public static int HttpPort { get; private set; }
+
+		static int FreePort()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+	}
+}
