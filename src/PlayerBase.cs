@@ -123,6 +123,11 @@ public abstract class PlayerBase : MonoBehaviour, Action.IAction, IPlayer
         }
 
         Scene.instance.PlayerLeft(this);
+
+        // Taken out in its own turn: the turn ends, as WakeupAction ends a team with no units.
+        if(ActionsPool.Current == (Action.IAction)this) {
+            ActionsPool.Pop(this);
+        }
     }
 
     #endregion end-of Methods

@@ -102,9 +102,9 @@ namespace Network
                 m_OnReceive = new AsyncCallback(OnReceive);
                 m_OnSend = new AsyncCallback(OnSend);
 
-                m_Socket.BeginConnect(System.Net.IPAddress.Parse(_IP), _Port, new AsyncCallback(OnConnect), m_Socket);
-
                 m_Status = Status.Connect;
+
+                m_Socket.BeginConnect(System.Net.IPAddress.Parse(_IP), _Port, new AsyncCallback(OnConnect), m_Socket);
             }
             catch (Exception)
             {
@@ -166,7 +166,7 @@ namespace Network
                 m_Socket.Shutdown(SocketShutdown.Both);
                 m_Socket.Close();
             }
-            catch (SocketException)
+            catch (Exception)
             { }
 
             m_Status = _Status;

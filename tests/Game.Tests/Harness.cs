@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -80,7 +81,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Runs frames until _Condition holds, at most _Seconds of game time; whether it held.
+		/// Runs frames until _Condition holds, at most _Seconds of game time; whether it held. Each
+		/// tenth of a second of game time also lets a few real milliseconds pass for the network.
 		/// </summary>
 		public static bool Until(Func<bool> _Condition, float _Seconds)
 		{
@@ -89,6 +91,7 @@ namespace Game.Tests
 					return true;
 				}
 				Host.Advance(0.1f);
+				Thread.Sleep(5);
 			}
 			return _Condition();
 		}
@@ -126,6 +129,51 @@ namespace Game.Tests
 		}
 
 		public static int HttpPort { get; private set; }
+
+		static Dictionary<int, System.Diagnostics.Process> m_Processes = new Dictionary<int, System.Diagnostics.Process>();
+		static Dictionary<int, string[]> m_ProcessArgs = new Dictionary<int, string[]>();
+
+		/// <summary>
+		/// The server stand-in in a process of its own on a free port, so that Stop takes it down as a
+		/// server goes down (its connections close) and Restart brings it back on the same port.
+		/// </summary>
+		public static int StartProcess(params string[] _Args)
+		{
+			int port = FreePort();
+			m_ProcessArgs[port] = new[] { "--port", port.ToString(), "--http-port", FreePort().ToString() }.Concat(_Args).ToArray();
+			Restart(port);
+			return port;
+		}
+
+		public static void Restart(int _Port)
+		{
+			System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
+			info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Server.dll"));
+			foreach(string arg in m_ProcessArgs[_Port]) {
+				info.ArgumentList.Add(arg);
+			}
+			m_Processes[_Port] = System.Diagnostics.Process.Start(info);
+			for(int i = 0; i < 200; ++i) {
+				try {
+					using(new TcpClient("127.0.0.1", _Port)) {
+						return;
+					}
+				} catch(SocketException) {
+					Thread.Sleep(50);
+				}
+			}
+			throw new InvalidOperationException("server stand-in did not start");
+		}
+
+		public static void Stop(int _Port)
+		{
+			System.Diagnostics.Process process;
+			if(m_Processes.TryGetValue(_Port, out process)) {
+				m_Processes.Remove(_Port);
+				process.Kill();
+				process.WaitForExit();
+			}
+		}
 
 		static int FreePort()
 		{
