@@ -48,9 +48,8 @@ public class MapEditor : MonoBehaviour {
 				}
 			}
 		} else {
-			// Turning the grid off walks cells from 0 up to SizeX-1 and SizeY-1.
-			for (int x = 0; x < Router.instance.RouterMap.SizeX; x++) {
-				for (int y = 0; y < Router.instance.RouterMap.SizeY; y++) {
+			for (int x = Router.instance.RouterMap.MinCellX; x < Router.instance.RouterMap.MaxCellX; x++) {
+				for (int y = Router.instance.RouterMap.MinCellY; y < Router.instance.RouterMap.MaxCellY; y++) {
 					DebugRenderer.instance.RemoveCell(new CellID(x, y));
 				}
 			}

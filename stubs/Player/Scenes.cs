@@ -140,11 +140,13 @@ namespace ConsolePlayer
 
 			new GameObject("GridControl").AddComponent<GridControl>();
 
-			// The debug view draws with its own camera, shown only during the bot's turn.
+			// The debug view draws with its own camera, shown only during the bot's turn: the map
+			// editor's camera, looking down on the board (the arrow keys move it).
 			GameObject debugCamera = new GameObject("DebugCamera");
 			debugCamera.transform.position = new Vector3(0, 20, 0);
 			debugCamera.transform.rotation = Quaternion.Euler(90, 0, 0);
 			debugCamera.AddComponent<Camera>().depth = 1;
+			debugCamera.AddComponent<MapEditorCameraController>();
 			debugCamera.SetActiveRecursively(false);
 			GameObject debug = new GameObject("DebugRenderer");
 			DebugRenderer renderer = debug.AddComponent<DebugRenderer>();
