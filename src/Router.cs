@@ -88,7 +88,8 @@ public class Router : MonoBehaviour
 	public void CreateNewMap(Vector3 _Min, Vector3 _Max)
 	{
 		CellID min = GetCellAtCoords(_Min);
-		CellID max = GetCellAtCoords(_Max);
+		// The last cell whose upper edge is still within _Max.
+		CellID max = GetCellAtCoords(_Max - new Vector3(CellSize, 0.0f, CellSize));
 		m_Map = new RouterMap(min.x, min.y, max.x - min.x + 1, max.y - min.y + 1, CellSize, CellSize, m_Units);
 
 		float top = Mathf.Max(_Max.y, ObstacleHeight) + 1.0f;
