@@ -17,6 +17,8 @@ namespace UnityEngine
 			Application.loadedLevelName = string.Empty;
 			QuitRequested = false;
 			Input.Reset();
+			// A new start of the program draws the same random numbers again.
+			Random.seed = 0;
 		}
 
 		/// <summary>Application.LoadLevel(_Name) runs _Build at the end of the frame; the objects it makes

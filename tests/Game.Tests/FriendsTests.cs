@@ -112,7 +112,7 @@ namespace Game.Tests
 		// The game against _Port, logged in as alice on the login screen, in the main menu.
 		static void LogIn(int _Port)
 		{
-			Play.Boot(Path.GetTempFileName(), "--server", "127.0.0.1:" + _Port);
+			Play.BootWithPrefs(Path.GetTempFileName(), "--server", "127.0.0.1:" + _Port);
 			string[] window = Window("style=login_window");
 			string[] fields = window.Where(l => l.Contains("style=textfield")).ToArray();
 			for(int i = 0; i < 2; ++i) {

@@ -25,13 +25,13 @@ namespace Game.Tests
 		/// </summary>
 		public static void Boot(params string[] _Args)
 		{
-			Boot(Path.GetTempFileName(), _Args);
+			BootWithPrefs(Path.GetTempFileName(), _Args);
 		}
 
 		/// <summary>
 		/// A fresh start with the saved settings of _Prefs (a restart keeps them).
 		/// </summary>
-		public static void Boot(string _Prefs, params string[] _Args)
+		public static void BootWithPrefs(string _Prefs, params string[] _Args)
 		{
 			PlayerPrefs.FilePath = _Prefs;
 			Host.Boot(_Args);

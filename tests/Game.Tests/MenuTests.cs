@@ -19,7 +19,7 @@ namespace Game.Tests
 		/// </summary>
 		internal static void Offline(string _Prefs = null)
 		{
-			Play.Boot(_Prefs ?? Path.GetTempFileName());
+			Play.BootWithPrefs(_Prefs ?? Path.GetTempFileName());
 			Rect menu = Play.Find("style=begin_menu").Value;
 			Play.Tap(menu.x + 42 + 92, menu.y + 150 + 23);
 			Assert.True(Play.UntilShown("image=gametypes_button", 5), Play.Screen);

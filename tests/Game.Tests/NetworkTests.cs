@@ -18,7 +18,7 @@ namespace Game.Tests
 		public void RegisterWantsEqualPasswordsThenAFreeName()
 		{
 			int port = Server.Start();
-			Play.Boot(Path.GetTempFileName(), "--server", "127.0.0.1:" + port);
+			Play.BootWithPrefs(Path.GetTempFileName(), "--server", "127.0.0.1:" + port);
 			OpenRegister();
 			Fill("register_window", 0, "carol");
 			Fill("register_window", 1, "carol@example.com");
@@ -33,7 +33,7 @@ namespace Game.Tests
 			Assert.True(Play.Until(InMainMenuOnline, 5), Play.Screen);
 
 			// The same name again, from a new start.
-			Play.Boot(Path.GetTempFileName(), "--server", "127.0.0.1:" + port);
+			Play.BootWithPrefs(Path.GetTempFileName(), "--server", "127.0.0.1:" + port);
 			OpenRegister();
 			Fill("register_window", 0, "carol");
 			Fill("register_window", 1, "carol@example.com");
@@ -48,7 +48,7 @@ namespace Game.Tests
 		{
 			int port = Server.Start("--accounts", Accounts("bob", "secret", 3, 1));
 			string prefs = Path.GetTempFileName();
-			Play.Boot(prefs, "--server", "127.0.0.1:" + port);
+			Play.BootWithPrefs(prefs, "--server", "127.0.0.1:" + port);
 			Fill("login_window", 0, "bob");
 			Fill("login_window", 1, "wrong");
 			Submit("login_window");
@@ -64,7 +64,7 @@ namespace Game.Tests
 			Assert.Equal(75f, Account.instance.Rank);
 
 			// A new start shows the saved name and password (as one '+' a character).
-			Play.Boot(prefs, "--server", "127.0.0.1:" + port);
+			Play.BootWithPrefs(prefs, "--server", "127.0.0.1:" + port);
 			string[] fields = Window("login_window").Where(l => l.Contains("style=textfield")).ToArray();
 			Assert.Contains("\"bob\"", fields[0]);
 			Assert.Contains("\"++++++\"", fields[1]);
@@ -75,7 +75,7 @@ namespace Game.Tests
 		{
 			int port = Server.StartProcess("--accounts", Accounts("dave", "secret", 0, 0));
 			try {
-				Play.Boot(SavedLogin("dave", "secret"), "--server", "127.0.0.1:" + port);
+				Play.BootWithPrefs(SavedLogin("dave", "secret"), "--server", "127.0.0.1:" + port);
 				Submit("login_window");
 				Assert.True(Play.Until(InMainMenuOnline, 5), Play.Screen);
 
@@ -93,7 +93,7 @@ namespace Game.Tests
 		public void ALoginFromAnotherDeviceSendsThisOneBackToTheLoginScreen()
 		{
 			int port = Server.Start("--accounts", Accounts("erin", "secret", 0, 0));
-			Play.Boot(SavedLogin("erin", "secret"), "--server", "127.0.0.1:" + port);
+			Play.BootWithPrefs(SavedLogin("erin", "secret"), "--server", "127.0.0.1:" + port);
 			Submit("login_window");
 			Assert.True(Play.Until(InMainMenuOnline, 5), Play.Screen);
 
@@ -111,7 +111,7 @@ namespace Game.Tests
 		public void TheRemoteConfigShowsTheUpdateNoticeWhoseGoOpensTheUrl()
 		{
 			Server.Start("--version", "2.0", "--url", "https://example.com/update");
-			Play.Boot(Path.GetTempFileName(), "--config-host", "127.0.0.1:" + Server.HttpPort, "--bundle-version", "1.9");
+			Play.BootWithPrefs(Path.GetTempFileName(), "--config-host", "127.0.0.1:" + Server.HttpPort, "--bundle-version", "1.9");
 			Assert.True(Play.Until(() => LorbeTec.OpenAlert != null, 30));
 			Assert.Contains("image=waiting", Play.Screen);
 

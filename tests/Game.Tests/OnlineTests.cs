@@ -171,7 +171,7 @@ namespace Game.Tests
 		{
 			m_Port = Server.Start("--dialog", "0", "--wait", _Wait);
 			m_Relay = new Relay(m_Port);
-			Play.Boot(m_Prefs, "--server", "127.0.0.1:" + m_Relay.Port);
+			Play.BootWithPrefs(m_Prefs, "--server", "127.0.0.1:" + m_Relay.Port);
 			Play.TapOn("\"REGISTER\"");
 			Play.Wait(1);
 			string[] fields = Play.Screen.Split('\n').Where(l => l.Contains("style=textfield")).ToArray();
@@ -314,7 +314,7 @@ namespace Game.Tests
 			m_Peer.Next(3);
 			m_Peer.Act(Move(config["Players"][1]["Mobiles"][0], "{\"x\":-5,\"y\":0,\"z\":7}"));
 
-			Play.Boot(m_Prefs, "--server", "127.0.0.1:" + m_Relay.Port);
+			Play.BootWithPrefs(m_Prefs, "--server", "127.0.0.1:" + m_Relay.Port);
 			Shown("style=login_window");
 			Play.Wait(1);
 			Play.Tap(551, 485);
