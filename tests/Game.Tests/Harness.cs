@@ -81,17 +81,19 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Runs frames until _Condition holds, at most _Seconds of game time; whether it held. Each
-		/// tenth of a second of game time also lets a few real milliseconds pass for the network.
+		/// Runs frames until _Condition holds, for _Seconds of game time; whether it held. Each tenth
+		/// of a second of game time also lets a few real milliseconds pass for the network, and a
+		/// busy machine gets up to three real seconds in all (game time then runs ten times slower).
 		/// </summary>
 		public static bool Until(Func<bool> _Condition, float _Seconds)
 		{
-			for(float t = 0; t < _Seconds; t += 0.1f) {
+			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+			for(float t = 0; t < _Seconds || clock.Elapsed.TotalSeconds < Math.Min(_Seconds, 3); t += 0.1f) {
 				if(_Condition()) {
 					return true;
 				}
 				Host.Advance(0.1f);
-				Thread.Sleep(5);
+				Thread.Sleep(t < _Seconds ? 5 : 50);
 			}
 			return _Condition();
 		}

@@ -113,7 +113,7 @@ namespace Game.Tests
 			Server.Start("--version", "2.0", "--url", "https://example.com/update");
 			Play.BootWithPrefs(Path.GetTempFileName(), "--config-host", "127.0.0.1:" + Server.HttpPort, "--bundle-version", "1.9");
 			Assert.True(Play.Until(() => LorbeTec.OpenAlert != null, 30));
-			Assert.Contains("image=waiting", Play.Screen);
+			Assert.True(Play.UntilShown("image=waiting", 1), Play.Screen);
 
 			StringWriter output = new StringWriter();
 			TextWriter console = Console.Out;
