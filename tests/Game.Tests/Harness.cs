@@ -83,12 +83,13 @@ namespace Game.Tests
 		/// <summary>
 		/// Runs frames until _Condition holds, for _Seconds of game time; whether it held. Each tenth
 		/// of a second of game time also lets a few real milliseconds pass for the network, and a
-		/// busy machine gets up to three real seconds in all (game time then runs ten times slower).
+		/// busy machine gets up to ten real seconds in all (game time then runs at twice real time,
+		/// so that the game's own network timeouts still hold).
 		/// </summary>
 		public static bool Until(Func<bool> _Condition, float _Seconds)
 		{
 			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-			for(float t = 0; t < _Seconds || clock.Elapsed.TotalSeconds < Math.Min(_Seconds, 3); t += 0.1f) {
+			for(float t = 0; t < _Seconds || clock.Elapsed.TotalSeconds < Math.Min(_Seconds, 10); t += 0.1f) {
 				if(_Condition()) {
 					return true;
 				}
