@@ -1,4 +1,5 @@
 using UnityEngine;
+using Shared;
 using Network;
 using Shared.Scripts.Common;
 

@@ -25,7 +25,7 @@ public static class GameConfig
 
 	public static BattleConfig BattleConfig {
 		get { return m_BattleConfig; }
-		set { m_BattleConfig = value ?? new BattleConfig(); }
+		set { m_BattleConfig = value; }
 	}
 
 	/// <summary>

@@ -281,8 +281,15 @@ public class MenuMain : MonoBehaviour
             GameConfig.BattleConfig.Seed = DateTime.Now.Millisecond;
             GameConfig.BattleConfig.Players = new PlayerConfig[]
             {
-                new PlayerConfig(PlayerType.Tutorial, Connector.instance != null ? Account.instance.Login : "player", TeamBuilder.GenerateTutorialTeam(true)),
-                new PlayerConfig(PlayerType.Dummy, "dummy", TeamBuilder.GenerateTutorialTeam(false))
+                new PlayerConfig(
+                    PlayerType.Tutorial, 
+                    Connector.instance != null ? Account.instance.Login : "player",
+                    TeamBuilder.GenerateTutorialTeam(true)),
+
+                new PlayerConfig(
+                    PlayerType.Dummy, 
+                    "dummy",
+                    TeamBuilder.GenerateTutorialTeam(false))
             };
             GameConfig.RandomizeColors();
             GameConfig.BattleConfig.Level = Array.FindIndex(LevelConfig.Levels, _Level => _Level.Scene == "Tutorial");

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-
 [AddComponentMenu("Scripts/Common/Mobile")]
 public class Mobile : MonoBehaviour 
 {

@@ -225,7 +225,7 @@ public class PlayerManual : PlayerBase, IGUICallback, ICamera
     {
 
         // Camera drag is ignored while the viewer runs its own move and only applies in Control or
-        // None state.
+        // Free state.
         if (m_Viewer.State == Viewer.StateMode.Control || m_Viewer.State == Viewer.StateMode.Free)
         {
             // The editor uses the mouse delta against the previous frame; devices use touch

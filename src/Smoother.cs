@@ -10,12 +10,7 @@ public class Smoother
     float m_Time;
     bool m_Enable;
 
-    public Smoother()
-        : this(0.3f)
-    {
-    }
-
-    public Smoother(float _Duration)
+    public Smoother(float _Duration = 0.3f)
     {
         m_Duration = _Duration;
     }

@@ -11,20 +11,13 @@ namespace Network
 	/// </summary>
 	public class PacketHandler
 	{
-		private int m_PacketID;
 		private int m_Length;
 		private OnPacketReceive m_OnReceive;
 
 		public PacketHandler(int _PacketID, int _Length, OnPacketReceive _OnReceive)
 		{
-			m_PacketID = _PacketID;
 			m_Length = _Length;
 			m_OnReceive = _OnReceive;
-		}
-
-		public int PacketID
-		{
-			get { return m_PacketID; }
 		}
 
 		public int Length

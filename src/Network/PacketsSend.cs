@@ -4,6 +4,7 @@ using UnityEngine;
 using System.IO.Compression;
 using System.Collections.Generic;
 using Shared.Scripts.Common;
+using Shared.Scripts;
 using Command;
 using System.Security.AccessControl;
 

@@ -38,9 +38,6 @@ namespace Shared.Scripts.Common
         public static implicit operator Serial( int _Value ) { return new Serial( _Value ); }
         public static explicit operator int( Serial _Serial ) { return _Serial.m_Value; }
 
-        public static bool operator ==( Serial _A, Serial _B ) { return _A.m_Value == _B.m_Value; }
-        public static bool operator !=( Serial _A, Serial _B ) { return _A.m_Value != _B.m_Value; }
-
         public override bool Equals( object _Other )
         {
             return _Other is Serial && ((Serial)_Other).m_Value == m_Value;
