@@ -102,11 +102,6 @@ namespace ServerStandIn
 			return Array.IndexOf(Players, _Account);
 		}
 
-		public Account Other(Account _Account)
-		{
-			return Players[1 - IndexOf(_Account)];
-		}
-
 		/// <summary>
 		/// The game is decided once a player has sent a result or was taken out.
 		/// </summary>
@@ -123,8 +118,6 @@ namespace ServerStandIn
 			int index = IndexOf(_Account);
 			return index >= 0 && !Closed[index] && !Reported[index];
 		}
-
-		public int CommandCount { get { return m_Log.Count; } }
 
 		public OutPacket AddAction(string _Action)
 		{

@@ -68,7 +68,7 @@ namespace ServerStandIn
 	}
 
 	/// <summary>
-	/// The packets the server sends, as DESIGN.md's protocol table gives them.
+	/// The packets the server sends, as the client's src/Network/PacketHandlers.cs reads them.
 	/// </summary>
 	public static class Send
 	{

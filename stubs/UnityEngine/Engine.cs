@@ -54,8 +54,6 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
-		public static int FrameCount { get { return Time.frameCount; } }
-
 		/// <summary>Set by Application.Quit().</summary>
 		public static bool QuitRequested { get; internal set; }
 

@@ -142,12 +142,6 @@ namespace UnityEngine
 			m_States.Add(new AnimationState(this, _Clip, _NewName));
 		}
 
-		public AnimationClip GetClip(string _Name)
-		{
-			AnimationState state = this[_Name];
-			return state != null ? state.clip : null;
-		}
-
 		/// <summary>The default clip.</summary>
 		public bool Play()
 		{

@@ -29,11 +29,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform
-	{
-		IPhonePlayer = 8
-	}
-
 	/// <summary>The game runs as on a device: not in the editor.</summary>
 	public static class Application
 	{
@@ -47,7 +42,6 @@ namespace UnityEngine
 		public static bool isLoadingLevel { get { return Lifecycle.s_Loads.Count > 0 || Lifecycle.s_Loading; } }
 		public static string loadedLevelName { get; internal set; } = string.Empty;
 		public static bool isEditor { get { return false; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.IPhonePlayer; } }
 		/// <summary>As on a device: ".../Game.app/Data", here under the program's directory.</summary>
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\') + "/Game.app/Data"; } }
 		public static int targetFrameRate { get; set; } = -1;

@@ -27,7 +27,6 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public bool ignoreListenerVolume { get; set; }
 
@@ -51,9 +50,6 @@ namespace UnityEngine
 		}
 
 		public void Stop() { m_Playing = false; }
-
-		/// <summary>Heard over whatever plays; does not change isPlaying.</summary>
-		public void PlayOneShot(AudioClip _Clip) { }
 
 		/// <summary>A temporary object "One shot audio" at _Position that plays _Clip and goes when it ends.</summary>
 		public static void PlayClipAtPoint(AudioClip _Clip, Vector3 _Position)

@@ -111,12 +111,6 @@ namespace UnityEngine
 			}
 			return found.ToArray();
 		}
-
-		public static Object FindObjectOfType(Type _Type)
-		{
-			Object[] found = FindObjectsOfType(_Type);
-			return found.Length > 0 ? found[0] : null;
-		}
 	}
 
 	public enum SendMessageOptions

@@ -63,12 +63,6 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static int GetInt(string _Key, int _DefaultValue = 0)
-		{
-			string v = Get(_Key, 'i');
-			return v != null ? int.Parse(v, CultureInfo.InvariantCulture) : _DefaultValue;
-		}
-
 		public static float GetFloat(string _Key, float _DefaultValue = 0f)
 		{
 			string v = Get(_Key, 'f');
@@ -80,17 +74,8 @@ namespace UnityEngine
 			return Get(_Key, 's') ?? _DefaultValue;
 		}
 
-		public static void SetInt(string _Key, int _Value) { Set(_Key, 'i', _Value.ToString(CultureInfo.InvariantCulture)); }
 		public static void SetFloat(string _Key, float _Value) { Set(_Key, 'f', _Value.ToString("R", CultureInfo.InvariantCulture)); }
 		public static void SetString(string _Key, string _Value) { Set(_Key, 's', _Value); }
-
-		public static bool HasKey(string _Key) { return Values.ContainsKey(_Key); }
-
-		public static void DeleteKey(string _Key)
-		{
-			if (Values.Remove(_Key))
-				Save();
-		}
 
 		public static void Save()
 		{

@@ -12,12 +12,6 @@ namespace UnityEngine
 
 		public bool enabled { get; set; } = true;
 
-		public Material sharedMaterial
-		{
-			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
-			set { m_Materials = new[] { value }; m_Instanced = false; }
-		}
-
 		/// <summary>Reading it gives this renderer its own copy of a shared material, as the engine does.</summary>
 		public Material material
 		{
@@ -82,7 +76,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-		readonly Dictionary<string, string> m_Tags = new Dictionary<string, string>();
 
 		public Material(Shader _Shader) { shader = _Shader; }
 
@@ -90,17 +83,10 @@ namespace UnityEngine
 		{
 			m_Name = _Source.m_Name;
 			shader = _Source.shader;
-			mainTexture = _Source.mainTexture;
-			mainTextureOffset = _Source.mainTextureOffset;
-			mainTextureScale = _Source.mainTextureScale;
 			m_Colors = new Dictionary<string, Color>(_Source.m_Colors);
-			m_Tags = new Dictionary<string, string>(_Source.m_Tags);
 		}
 
 		public Shader shader { get; set; }
-		public Texture mainTexture { get; set; }
-		public Vector2 mainTextureOffset { get; set; }
-		public Vector2 mainTextureScale { get; set; } = new Vector2(1f, 1f);
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
@@ -113,28 +99,23 @@ namespace UnityEngine
 			return m_Colors.TryGetValue(_PropertyName, out c) ? c : Color.white;
 		}
 
-		/// <summary>A tag set with SetOverrideTag (the engine also reads the shader's tags), else _DefaultValue.</summary>
+		/// <summary>The placeholder shaders carry no tags: always _DefaultValue.</summary>
 		public string GetTag(string _Tag, bool _SearchFallbacks, string _DefaultValue = "")
 		{
-			string value;
-			return m_Tags.TryGetValue(_Tag, out value) ? value : _DefaultValue;
+			return _DefaultValue;
 		}
-
-		public void SetOverrideTag(string _Tag, string _Value) { m_Tags[_Tag] = _Value; }
 	}
 
 	public class Mesh : Object
 	{
 		Vector3[] m_Vertices = new Vector3[0];
 		int[] m_Triangles = new int[0];
-		Vector2[] m_UV = new Vector2[0];
 		Color[] m_Colors = new Color[0];
 		Vector3[] m_Normals = new Vector3[0];
 
 		/// <summary>Setting them recalculates the bounds, as in the engine.</summary>
 		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
 		public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = (int[])value.Clone(); } }
-		public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = (Vector2[])value.Clone(); } }
 		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = (Color[])value.Clone(); } }
 		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = (Vector3[])value.Clone(); } }
 		public Bounds bounds { get; set; }
@@ -143,7 +124,6 @@ namespace UnityEngine
 		{
 			m_Vertices = new Vector3[0];
 			m_Triangles = new int[0];
-			m_UV = new Vector2[0];
 			m_Colors = new Color[0];
 			m_Normals = new Vector3[0];
 			bounds = new Bounds();
@@ -162,29 +142,12 @@ namespace UnityEngine
 			bounds = b;
 		}
 
-		/// <summary>Each vertex: the normalized sum of its triangles' normals (clockwise is the front).</summary>
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[m_Vertices.Length];
-			for (int i = 0; i + 2 < m_Triangles.Length; i += 3)
-			{
-				int a = m_Triangles[i], b = m_Triangles[i + 1], c = m_Triangles[i + 2];
-				Vector3 face = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
-				n[a] += face;
-				n[b] += face;
-				n[c] += face;
-			}
-			for (int i = 0; i < n.Length; i++)
-				n[i] = n[i].normalized;
-			m_Normals = n;
-		}
-
 		internal Mesh Copy()
 		{
 			// The arrays are never changed in place, so the copy may share them.
 			return new Mesh
 			{
-				m_Name = m_Name + " Instance", m_Vertices = m_Vertices, m_Triangles = m_Triangles, m_UV = m_UV,
+				m_Name = m_Name + " Instance", m_Vertices = m_Vertices, m_Triangles = m_Triangles,
 				m_Colors = m_Colors, m_Normals = m_Normals, bounds = bounds
 			};
 		}
@@ -213,19 +176,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum TextureWrapMode
-	{
-		Repeat = 0,
-		Clamp = 1
-	}
-
-	public enum FilterMode
-	{
-		Point = 0,
-		Bilinear = 1,
-		Trilinear = 2
-	}
-
 	public class Texture : Object
 	{
 		internal int m_Width;
@@ -233,8 +183,6 @@ namespace UnityEngine
 
 		public int width { get { return m_Width; } }
 		public int height { get { return m_Height; } }
-		public TextureWrapMode wrapMode { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 	}
 
 	public class Texture2D : Texture

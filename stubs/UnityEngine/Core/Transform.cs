@@ -92,7 +92,6 @@ namespace UnityEngine
 
 		/// <summary>Rotation only: scale does not apply to directions.</summary>
 		public Vector3 TransformDirection(Vector3 _Direction) { return rotation * _Direction; }
-		public Vector3 InverseTransformDirection(Vector3 _Direction) { return Quaternion.Inverse(rotation) * _Direction; }
 
 		/// <summary>Forward toward the point, up toward world up; a point at the position changes nothing.</summary>
 		public void LookAt(Vector3 _WorldPosition)
@@ -154,9 +153,6 @@ namespace UnityEngine
 				return t;
 			}
 		}
-
-		public int childCount { get { return m_Children.Count; } }
-		public Transform GetChild(int _Index) { return m_Children[_Index]; }
 
 		/// <summary>A child by name, or a path of names down the hierarchy ("A/B"); inactive ones too.</summary>
 		public Transform Find(string _Name)
