@@ -130,7 +130,7 @@ namespace Game.Tests
 		[Fact]
 		public void HuffmanDecodesPacketsJoinedInOneReceiveOrSplitAcrossTwo()
 		{
-			// Coded with ../shared/huffman-table.txt: Pong (170), then 131 with 3 wins, 1 loss, 75.0.
+			// Coded with src/Network/HuffmanTable.cs: Pong (170), then 131 with 3 wins, 1 loss, 75.0.
 			byte[] pong = { 0xA6, 0xB4 };
 			byte[] statistics = { 0x60, 0x03, 0x40, 0x3F, 0x39, 0xEF, 0x86, 0x80 };
 			byte[] stream = pong.Concat(statistics).ToArray();
