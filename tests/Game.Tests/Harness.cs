@@ -1,3 +1,5 @@
+extern alias Server;
+
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -115,7 +117,7 @@ namespace Game.Tests
 			int port = FreePort();
 			int http = FreePort();
 			string[] args = new[] { "--port", port.ToString(), "--http-port", http.ToString() }.Concat(_Args).ToArray();
-			Thread thread = new Thread(() => ServerStandIn.Program.Main(args));
+			Thread thread = new Thread(() => Server::ServerStandIn.Program.Main(args));
 			thread.IsBackground = true;
 			thread.Start();
 			HttpPort = http;

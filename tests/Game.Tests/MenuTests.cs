@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using ConsolePlayer;
+using Shared.Scripts.Network;
 using UnityEngine;
 using Xunit;
 
@@ -48,7 +49,7 @@ namespace Game.Tests
 		static Vector2 Mid(Rect _Rect) { return new Vector2(_Rect.x + _Rect.width / 2, _Rect.y + _Rect.height / 2); }
 
 		/// <summary>
-		/// The players' types (their enum is also in the server stand-in, so it goes by name).
+		/// The players' types.
 		/// </summary>
 		static string Types { get { return string.Join(",", GameConfig.BattleConfig.Players.Select(p => p.Type.ToString())); } }
 
@@ -223,11 +224,10 @@ namespace Game.Tests
 		public void ResultPageNamesWinnerAndLoser()
 		{
 			Offline();
-			// The bot's players, with the results a battle leaves (set by name, as Types reads them).
+			// The bot's players, with the results a battle leaves.
 			TapAfter("image=gametypes_button", 2);
-			foreach(var player in GameConfig.BattleConfig.Players) {
-				var result = player.GetType().GetProperty("Result");
-				result.SetValue(player, Enum.Parse(result.PropertyType, player.Type.ToString() == "AI" ? "Lose" : "Win"));
+			foreach(PlayerConfig player in GameConfig.BattleConfig.Players) {
+				player.Result = player.Type == PlayerType.AI ? GameResult.Lose : GameResult.Win;
 			}
 			GameManager.instance.LoadMenu(MenuPage.Result);
 			Play.Wait(1);
