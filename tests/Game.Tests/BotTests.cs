@@ -102,7 +102,7 @@ namespace Game.Tests
 			TapWorld(string.Format("Scene/Player/Human_Male_N1(Clone) at ({0}, 0, {1})", _FromX, _FromZ));
 			TapWorld(string.Format("GridControl/Cell {0},{1} AP", _ToX, _ToZ));
 			TapWorld("GridControl/Dir 0,1");
-			Assert.True(Until(() => UnitAt(0, _ToX, _ToZ) != null, 10));
+			Assert.True(Play.Until(() => UnitAt(0, _ToX, _ToZ) != null, 10));
 		}
 
 		/// <summary>
@@ -113,19 +113,8 @@ namespace Game.Tests
 		{
 			Play.TapOn("style=button_change_turn");
 			Assert.Contains("Waiting for angry bot team movements", Play.Screen);
-			Assert.True(Until(() => { _Watch(); return Play.Screen.Contains("Tap to screen for play"); }, 200), Play.Screen);
+			Assert.True(Play.Until(() => { _Watch(); return Play.Screen.Contains("Tap to screen for play"); }, 200), Play.Screen);
 			Play.TapOn("Tap to screen for play");
-		}
-
-		/// <summary>
-		/// Play.Until without the pause for the network: these battles are offline.
-		/// </summary>
-		public static bool Until(Func<bool> _Condition, float _Seconds)
-		{
-			for(float t = 0; t < _Seconds && !_Condition(); t += 0.1f) {
-				Play.Wait(0.1f);
-			}
-			return _Condition();
 		}
 
 		/// <summary>

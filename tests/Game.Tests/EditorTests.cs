@@ -54,10 +54,10 @@ namespace Game.Tests
 			// The first unit's way to its cover, each cell wiped as it is walked.
 			string[] path = new[] { 8, 7, 6, 5 }.Select(z => "  quad at (-5, 0, " + z + ") " + Green).ToArray();
 			Assert.Equal(path, Quads().Where(q => q.Contains("(-5, 0, ")).ToArray());
-			Assert.True(BotTests.Until(() => !Quads().Contains(path[1]), 5));
+			Assert.True(Play.Until(() => !Quads().Contains(path[1]), 5));
 			Assert.DoesNotContain(" hidden unit team 1", Play.World);
 
-			Assert.True(BotTests.Until(() => Play.Screen.Contains("Tap to screen for play"), 60));
+			Assert.True(Play.Until(() => Play.Screen.Contains("Tap to screen for play"), 60));
 			Assert.DoesNotContain("draws nothing", CameraLine("Main Camera"));
 			Assert.Null(CameraLine("DebugCamera"));
 		}
@@ -72,7 +72,7 @@ namespace Game.Tests
 			// its way to its cover goes straight down x = -3 when they are free.
 			Drag(-3, 7, -3, 6);
 			Assert.Contains("  quad at (-3, 0, 7) " + Red, Quads());
-			Assert.True(BotTests.Until(() => BotTests.UnitAt(1, -1, 8) == null, 10));
+			Assert.True(Play.Until(() => BotTests.UnitAt(1, -1, 8) == null, 10));
 			Assert.Null(BotTests.UnitAt(1, -3, 8));
 			// A path over the cell would have drawn it green and wiped it.
 			Assert.Contains("  quad at (-3, 0, 7) " + Red, Quads());

@@ -88,7 +88,7 @@ namespace Game.Tests
 		/// busy machine gets up to ten real seconds in all (game time then runs at twice real time,
 		/// so that the game's own network timeouts still hold).
 		/// </summary>
-		public static bool Until(Func<bool> _Condition, float _Seconds)
+		public static bool Until(Func<bool> _Condition, float _Seconds = 30)
 		{
 			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 			for(float t = 0; t < _Seconds || clock.Elapsed.TotalSeconds < Math.Min(_Seconds, 10); t += 0.1f) {

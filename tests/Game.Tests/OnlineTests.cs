@@ -71,7 +71,7 @@ namespace Game.Tests
 			public Network.PacketReader Next(int _Id)
 			{
 				int i = -1;
-				Until(() => { Poll(); return (i = m_Got.FindIndex(p => p[0] == _Id)) >= 0; });
+				Play.Until(() => { Poll(); return (i = m_Got.FindIndex(p => p[0] == _Id)) >= 0; });
 				Assert.True(i >= 0, "no packet " + _Id);
 				byte[] packet = m_Got[i];
 				m_Got.RemoveRange(0, i + 1);
@@ -130,22 +130,9 @@ namespace Game.Tests
 		Peer m_Peer;
 		string m_Prefs = Path.GetTempFileName();
 
-		/// <summary>
-		/// Frames until _Condition holds, at most _Seconds of game time, with 10 ms of real time for
-		/// the network per tenth of a second.
-		/// </summary>
-		static bool Until(Func<bool> _Condition, float _Seconds = 30)
-		{
-			for(float t = 0; t < _Seconds && !_Condition(); t += 0.1f) {
-				Host.Advance(0.1f);
-				Thread.Sleep(10);
-			}
-			return _Condition();
-		}
-
 		static void Shown(string _Text, float _Seconds = 30)
 		{
-			Assert.True(Until(() => Play.Screen.Contains(_Text), _Seconds), "not shown: " + _Text + "\n" + Play.Screen);
+			Assert.True(Play.UntilShown(_Text, _Seconds), "not shown: " + _Text + "\n" + Play.Screen);
 		}
 
 		/// <summary>
@@ -202,14 +189,15 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The host's second unit steps from (-3, 0, -8) to (-4, 0, -9), and the host ends its turn.
+		/// The host's second unit steps from (-3, 0, -8) to (-4, 0, -9), and once it stands selected
+		/// there (its move over) the host ends its turn.
 		/// </summary>
 		void HostMovesAndEndsTurn()
 		{
 			Play.TapOn("Tap to screen for play");
 			TapWorld("GridControl/Cell -4,-9");
 			TapWorld("GridControl/Dir 0,1");
-			Assert.True(Until(() => Unit("-4, 0, -9") != null));
+			Assert.True(Play.Until(() => Play.World.Contains("GridControl/Unit -4,-9 ")), Play.World);
 			Play.TapOn("style=button_change_turn");
 			Shown("Waiting for peer team movements");
 		}
@@ -233,7 +221,7 @@ namespace Game.Tests
 			Shown("\"Stop\"");
 			// Leaving the panel stops the search: the peer searching now is not matched.
 			Play.Tap(87, 54);
-			Until(() => false, 2);
+			Play.Until(() => false, 2);
 			m_Peer.Send(1, true);
 			m_Peer.Next(132);
 			Assert.False(m_Peer.Got(1));
@@ -258,9 +246,9 @@ namespace Game.Tests
 
 			JsonData mobile = config["Players"][1]["Mobiles"][0];
 			m_Peer.Act(Move(mobile, "{\"x\":-5,\"y\":0,\"z\":7}"));
-			Assert.True(Until(() => Unit("-5, 0, 7") != null && Unit("-5, 0, 7").Contains("AP 2/3")), Play.World);
+			Assert.True(Play.Until(() => Unit("-5, 0, 7") != null && Unit("-5, 0, 7").Contains("AP 2/3")), Play.World);
 			m_Peer.Act("{\"Action\":\"MobileUseItem\",\"Mobile\":" + mobile["Serial"].ToJson() + ",\"Item\":" + mobile["Items"][0]["Serial"].ToJson() + "}");
-			Assert.True(Until(() => Unit("-5, 0, 7").Contains("AP 3/3")), Play.World);
+			Assert.True(Play.Until(() => Unit("-5, 0, 7").Contains("AP 3/3")), Play.World);
 			m_Peer.Act("{\"Action\":\"ChangeTurn\"}");
 			Shown("Tap to screen for play host team");
 		}
@@ -289,7 +277,7 @@ namespace Game.Tests
 			Shown("You was disconnected from server. Waiting connection ...");
 			m_Peer.Next(3);
 			m_Peer.Act(Move(config["Players"][1]["Mobiles"][0], "{\"x\":-5,\"y\":0,\"z\":7}"));
-			Assert.True(Until(() => Unit("-5, 0, 7") != null, 60), Play.World);
+			Assert.True(Play.Until(() => Unit("-5, 0, 7") != null, 60), Play.World);
 			Assert.DoesNotContain("You was disconnected", Play.Screen);
 
 			m_Peer.Act("{\"Action\":\"ChangeTurn\"}");
@@ -320,7 +308,7 @@ namespace Game.Tests
 			Play.Tap(551, 485);
 			Shown("You have incomplete online battle. Do you want complete game?");
 			Play.TapOn("\"Yes\"");
-			Assert.True(Until(() => Unit("-4, 0, -9") != null && Unit("-5, 0, 7") != null, 60), Play.World);
+			Assert.True(Play.Until(() => Unit("-4, 0, -9") != null && Unit("-5, 0, 7") != null, 60), Play.World);
 		}
 
 		class Recorded : Command.ICommand
