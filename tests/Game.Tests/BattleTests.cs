@@ -41,10 +41,7 @@ namespace Game.Tests
 
 		public static string[] Lines(string _Prefix) { return Play.World.Split('\n').Where(l => l.StartsWith(_Prefix)).ToArray(); }
 
-		public static void TapUnit(float _X, float _Z) { TapPoint(Unit(_X, _Z) ?? "no unit at " + _X + "," + _Z); }
-
-		/// <summary>Taps the screen point of the first `world` line that starts with _Prefix.</summary>
-		public static void TapWorld(string _Prefix) { TapPoint(Lines(_Prefix).FirstOrDefault() ?? "no " + _Prefix); }
+		public static void TapUnit(float _X, float _Z) { Play.TapWorld(Unit(_X, _Z) ?? "no unit at " + _X + "," + _Z); }
 
 		/// <summary>Taps the _Nth control drawn after the last line holding _Text.</summary>
 		public static void TapLineAfter(string _Text, int _Nth)
@@ -53,13 +50,6 @@ namespace Game.Tests
 			int index = Array.FindLastIndex(lines, l => l.Contains(_Text)) + _Nth;
 			Assert.True(index >= _Nth && index < lines.Length, _Text + "\n" + Play.Screen);
 			Play.TapOn(lines[index].Trim());
-		}
-
-		static void TapPoint(string _Line)
-		{
-			Match m = Regex.Match(_Line, @"screen \((-?\d+), (-?\d+)\)");
-			Assert.True(m.Success, _Line);
-			Play.Tap(int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value));
 		}
 	}
 
@@ -98,23 +88,23 @@ namespace Game.Tests
 			Assert.Contains(" hidden ", Hotseat.Unit(5, 8));
 
 			// The centre of the arrows cancels the cell.
-			Hotseat.TapWorld("GridControl/Cell 5,-6 ");
+			Play.TapWorld("GridControl/Cell 5,-6 ");
 			Assert.Equal(9, Hotseat.Lines("GridControl/Dir ").Length);
 			Assert.Empty(Hotseat.Lines("GridControl/Cell "));
-			Hotseat.TapWorld("GridControl/Dir 0,0 cancel");
+			Play.TapWorld("GridControl/Dir 0,0 cancel");
 			Assert.True(Hotseat.Lines("GridControl/Dir ").Length == 0 && Hotseat.Lines("GridControl/Cell ").Length > 40);
 
 			// Four steps toward (9, -4); the third shows the RPG at (5, 8) past the wall's end.
-			Hotseat.TapWorld("GridControl/Cell 9,-4 ");
-			Hotseat.TapWorld("GridControl/Dir 0,1");
+			Play.TapWorld("GridControl/Cell 9,-4 ");
+			Play.TapWorld("GridControl/Dir 0,1");
 			Assert.True(Play.Until(() => Selected("8,-5"), 5), Play.World);
 			Assert.Contains("AP 1/4", Hotseat.Unit(8, -5));
 			Assert.Contains("\"1 / 4\"", Play.Screen);
 			Assert.DoesNotContain(" hidden ", Hotseat.Unit(5, 8));
 
 			// A last step, facing +x: the launcher in the right hand is then on the -z side.
-			Hotseat.TapWorld("GridControl/Cell 8,-4 ");
-			Hotseat.TapWorld("GridControl/Dir 1,0");
+			Play.TapWorld("GridControl/Cell 8,-4 ");
+			Play.TapWorld("GridControl/Dir 1,0");
 			Assert.True(Play.Until(() => Selected("8,-4"), 5), Play.World);
 			Assert.Contains("R Hand/RPG_32(Clone) at (8.2, 1.1, -4.3) ", Play.World);
 		}
@@ -126,8 +116,8 @@ namespace Game.Tests
 			Play.Tap(512, 300);
 			Hotseat.TapUnit(-5, -8);
 			Assert.Contains("AP 4/3", Hotseat.Unit(-5, 8));
-			Hotseat.TapWorld("GridControl/Cell -5,-6 ");
-			Hotseat.TapWorld("GridControl/Dir 0,1");
+			Play.TapWorld("GridControl/Cell -5,-6 ");
+			Play.TapWorld("GridControl/Dir 0,1");
 			Assert.True(Play.Until(() => Hotseat.Unit(-5, 8).Contains("AP 3/3"), 5), Play.World);
 			Assert.True(Play.Until(() => Selected("-5,-7"), 10), Play.World);
 			Assert.Contains("AP 2/3", Hotseat.Unit(-5, -7));

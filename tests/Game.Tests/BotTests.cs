@@ -63,17 +63,6 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Taps the screen point of the first line of `world` that starts with _Prefix.
-		/// </summary>
-		public static void TapWorld(string _Prefix)
-		{
-			string line = Play.World.Split('\n').FirstOrDefault(l => l.StartsWith(_Prefix));
-			Assert.True(line != null, "not in the world: " + _Prefix);
-			Match m = Regex.Match(line, @"screen \((-?[\d.]+), (-?[\d.]+)\)");
-			Play.Tap(Number(m.Groups[1].Value), Number(m.Groups[2].Value));
-		}
-
-		/// <summary>
 		/// Offline, versus, the bot, Factory 1: the battle up to the player's splash.
 		/// </summary>
 		public static void StartBotBattle(params string[] _Args)
@@ -99,9 +88,9 @@ namespace Game.Tests
 		/// </summary>
 		public static void Move(int _FromX, int _FromZ, int _ToX, int _ToZ)
 		{
-			TapWorld(string.Format("Scene/Player/Human_Male_N1(Clone) at ({0}, 0, {1})", _FromX, _FromZ));
-			TapWorld(string.Format("GridControl/Cell {0},{1} AP", _ToX, _ToZ));
-			TapWorld("GridControl/Dir 0,1");
+			Play.TapWorld(string.Format("Scene/Player/Human_Male_N1(Clone) at ({0}, 0, {1})", _FromX, _FromZ));
+			Play.TapWorld(string.Format("GridControl/Cell {0},{1} AP", _ToX, _ToZ));
+			Play.TapWorld("GridControl/Dir 0,1");
 			Assert.True(Play.Until(() => UnitAt(0, _ToX, _ToZ) != null, 10));
 		}
 

@@ -83,6 +83,18 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// Taps the screen point of the first line of `world` that starts with _Prefix.
+		/// </summary>
+		public static void TapWorld(string _Prefix)
+		{
+			string line = World.Split('\n').FirstOrDefault(l => l.StartsWith(_Prefix));
+			Assert.True(line != null, "not in the world: " + _Prefix + "\n" + World);
+			Match m = Regex.Match(line, @"screen \((-?[\d.]+), (-?[\d.]+)\)");
+			Func<int, float> n = i => float.Parse(m.Groups[i].Value, System.Globalization.CultureInfo.InvariantCulture);
+			Tap(n(1), n(2));
+		}
+
+		/// <summary>
 		/// Runs frames until _Condition holds, for _Seconds of game time; whether it held. Each tenth
 		/// of a second of game time also lets a few real milliseconds pass for the network, and a
 		/// busy machine gets up to ten real seconds in all (game time then runs at twice real time,

@@ -143,13 +143,6 @@ namespace Game.Tests
 			return Play.World.Split('\n').FirstOrDefault(l => l.Contains(" at (" + _At + ")") && l.Contains(" unit team "));
 		}
 
-		static void TapWorld(string _Prefix)
-		{
-			Match m = Regex.Match(Play.World, Regex.Escape(_Prefix) + @" .*screen \((\d+), (\d+)\)");
-			Assert.True(m.Success, _Prefix + "\n" + Play.World);
-			Play.Tap(int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value));
-		}
-
 		/// <summary>
 		/// The server (a dropped player is waited for _Wait seconds), the game client registered as
 		/// "host" through its screens, and the raw client registered as "peer".
@@ -195,8 +188,8 @@ namespace Game.Tests
 		void HostMovesAndEndsTurn()
 		{
 			Play.TapOn("Tap to screen for play");
-			TapWorld("GridControl/Cell -4,-9");
-			TapWorld("GridControl/Dir 0,1");
+			Play.TapWorld("GridControl/Cell -4,-9 ");
+			Play.TapWorld("GridControl/Dir 0,1 ");
 			Assert.True(Play.Until(() => Play.World.Contains("GridControl/Unit -4,-9 ")), Play.World);
 			Play.TapOn("style=button_change_turn");
 			Shown("Waiting for peer team movements");

@@ -1,6 +1,3 @@
-using System.Globalization;
-using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -24,17 +21,6 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Taps the screen point of the first `world` line that starts with _Prefix.
-		/// </summary>
-		static void TapWorld(string _Prefix)
-		{
-			string line = Play.World.Split('\n').FirstOrDefault(l => l.StartsWith(_Prefix));
-			Assert.True(line != null, "not in the world: " + _Prefix + "\n" + Play.World);
-			Match m = Regex.Match(line, @"screen \((-?\d+), (-?\d+)\)");
-			Play.Tap(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture));
-		}
-
-		/// <summary>
 		/// Waits for the message holding _Text and taps its OK.
 		/// </summary>
 		static void Ok(string _Text)
@@ -54,12 +40,12 @@ namespace Game.Tests
 			Play.TapOn("Tap to screen for play");
 			Ok("Listen up, cadet.");
 			Ok("Tap on your soldier");
-			TapWorld(SOLDIER);
+			Play.TapWorld(SOLDIER);
 			Assert.Contains("style=tutorial_arrow_left", Play.Screen);
 			Ok("Now its time to move your soldier.");
 
-			TapWorld("GridControl/Enemy 6,-5 ");
-			TapWorld("GridControl/Dir 1,0 ");
+			Play.TapWorld("GridControl/Enemy 6,-5 ");
+			Play.TapWorld("GridControl/Dir 1,0 ");
 			Ok(MOVED);
 
 			Play.TapOn("style=button_change_turn");
@@ -73,7 +59,7 @@ namespace Game.Tests
 			Ok("Now its time for combat training.");
 			MenuTests.TapAfter("style=button_enemy_1", 1);
 			Play.Wait(1);
-			TapWorld("Scene/Player/Human_Male_N1(Clone) at (19, 0, -9)");
+			Play.TapWorld("Scene/Player/Human_Male_N1(Clone) at (19, 0, -9)");
 			Ok("Firing uses your action points");
 			Ok("You've completed officer training!");
 			Assert.True(Play.UntilShown("image=you_won", 3), Play.Screen);
@@ -94,15 +80,15 @@ namespace Game.Tests
 			Ok("Listen up, cadet.");
 			Assert.Equal(1, Time.timeScale);
 			Ok("Tap on your soldier");
-			TapWorld(SOLDIER);
+			Play.TapWorld(SOLDIER);
 			Ok("Now its time to move your soldier.");
 
-			TapWorld("GridControl/Cell 4,-5 ");
-			TapWorld("GridControl/Dir 1,0 ");
+			Play.TapWorld("GridControl/Cell 4,-5 ");
+			Play.TapWorld("GridControl/Dir 1,0 ");
 			Play.Wait(3);
 			Assert.DoesNotContain(MOVED, Play.Screen);
-			TapWorld("GridControl/Cell 6,-5 ");
-			TapWorld("GridControl/Dir 1,0 ");
+			Play.TapWorld("GridControl/Cell 6,-5 ");
+			Play.TapWorld("GridControl/Dir 1,0 ");
 			Assert.True(Play.UntilShown(MOVED, 6), Play.Screen);
 			Play.TapOn("\"OK\"");
 
