@@ -23,10 +23,10 @@ namespace Game.Tests
 			Play.Tap(menu.x + 134, menu.y + 173);
 			Assert.True(Play.UntilShown("image=gametypes_button", 5), Play.Screen);
 			Play.Wait(1);
-			TapLineAfter("image=gametypes_button", _Mode + 1);
+			Play.TapAfter("image=gametypes_button", _Mode + 1);
 			GameConfig.BattleConfig.Seed = _Seed;
 			for(int i = 0; i < 2 && Play.UntilShown("\"" + _Location + "\"", 1); ++i) {
-				TapLineAfter("\"" + _Location + "\"", 1);
+				Play.TapAfter("\"" + _Location + "\"", 1);
 				Play.Wait(0.5f);
 			}
 			Assert.True(Play.UntilShown("Tap to screen for play", 10), Play.Screen);
@@ -42,15 +42,6 @@ namespace Game.Tests
 		public static string[] Lines(string _Prefix) { return Play.World.Split('\n').Where(l => l.StartsWith(_Prefix)).ToArray(); }
 
 		public static void TapUnit(float _X, float _Z) { Play.TapWorld(Unit(_X, _Z) ?? "no unit at " + _X + "," + _Z); }
-
-		/// <summary>Taps the _Nth control drawn after the last line holding _Text.</summary>
-		public static void TapLineAfter(string _Text, int _Nth)
-		{
-			string[] lines = Play.Screen.Split('\n');
-			int index = Array.FindLastIndex(lines, l => l.Contains(_Text)) + _Nth;
-			Assert.True(index >= _Nth && index < lines.Length, _Text + "\n" + Play.Screen);
-			Play.TapOn(lines[index].Trim());
-		}
 	}
 
 	public class BattleTests

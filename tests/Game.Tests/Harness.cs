@@ -83,6 +83,26 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// The trimmed line of the _Index-th control drawn after the last line holding _Text.
+		/// </summary>
+		public static string LineAfter(string _Text, int _Index)
+		{
+			string[] lines = Screen.Split('\n');
+			int at = Array.FindLastIndex(lines, l => l.Contains(_Text));
+			Assert.True(at >= 0 && at + _Index < lines.Length, "not on screen: " + _Text + "\n" + Screen);
+			return lines[at + _Index].Trim();
+		}
+
+		/// <summary>
+		/// Taps the _Index-th control drawn after the last line holding _Text (the invisible hotspots
+		/// over a panel's art).
+		/// </summary>
+		public static void TapAfter(string _Text, int _Index)
+		{
+			TapOn(LineAfter(_Text, _Index));
+		}
+
+		/// <summary>
 		/// Taps the screen point of the first line of `world` that starts with _Prefix.
 		/// </summary>
 		public static void TapWorld(string _Prefix)

@@ -27,24 +27,7 @@ namespace Game.Tests
 			Play.Wait(1);
 		}
 
-		/// <summary>
-		/// Taps the _Index-th control drawn after the line holding _Text (the invisible hotspots
-		/// over a panel's art).
-		/// </summary>
-		internal static void TapAfter(string _Text, int _Index)
-		{
-			Play.TapOn(LineAfter(_Text, _Index));
-		}
-
-		static string LineAfter(string _Text, int _Index)
-		{
-			string[] lines = Play.Screen.Split('\n');
-			int at = Array.FindLastIndex(lines, l => l.Contains(_Text));
-			Assert.True(at >= 0, "not on screen: " + _Text + "\n" + Play.Screen);
-			return lines[at + _Index].Trim();
-		}
-
-		static void Strip(int _Button) { TapAfter("image=buttons_panel", _Button); }
+		static void Strip(int _Button) { Play.TapAfter("image=buttons_panel", _Button); }
 
 		static Vector2 Mid(Rect _Rect) { return new Vector2(_Rect.x + _Rect.width / 2, _Rect.y + _Rect.height / 2); }
 
@@ -105,7 +88,7 @@ namespace Game.Tests
 			Offline(prefs);
 			Strip(3);
 			Play.Wait(1);
-			Rect sound = Play.Find(LineAfter("image=sound_panel", 1)).Value;
+			Rect sound = Play.Find(Play.LineAfter("image=sound_panel", 1)).Value;
 			Host.Execute(string.Format("drag {0} {1} {0} {2}", Mid(sound).x, sound.y + 10, Mid(sound).y));
 			float volume = AudioListener.volume;
 			Assert.True(volume > 0.3f && volume < 0.7f, "sound volume " + volume);
@@ -129,7 +112,7 @@ namespace Game.Tests
 		public void HotseatPlanetSelectsThenLoads()
 		{
 			Offline();
-			TapAfter("image=gametypes_button", 1);
+			Play.TapAfter("image=gametypes_button", 1);
 			Assert.True(Play.UntilShown("Select location on planet", 5), Play.Screen);
 			Play.Wait(2);
 			Assert.True(Around(Ring, "Factory 1"), Play.Screen);
@@ -146,11 +129,11 @@ namespace Game.Tests
 			Assert.Contains("\"Old City 1\"", Play.Screen);
 			Assert.DoesNotContain("Turorial", Play.Screen);
 
-			TapAfter("\"Old City 1\"", 1);
+			Play.TapAfter("\"Old City 1\"", 1);
 			Assert.True(Around(Ring, "Old City 1"), Play.Screen);
 			Assert.Contains("Select location on planet", Play.Screen);
 
-			TapAfter("\"Old City 1\"", 1);
+			Play.TapAfter("\"Old City 1\"", 1);
 			Assert.Contains("image=Levels/Level0/Image", Play.Screen);
 			Assert.True(Play.UntilShown("Tap to screen for play", 5), Play.Screen);
 			Assert.DoesNotContain("image=Levels/Level0/Image", Play.Screen);
@@ -162,10 +145,10 @@ namespace Game.Tests
 		public void BotBattleLoadsTheChosenLocation()
 		{
 			Offline();
-			TapAfter("image=gametypes_button", 2);
+			Play.TapAfter("image=gametypes_button", 2);
 			Assert.True(Play.UntilShown("Select location on planet", 5), Play.Screen);
 			Play.Wait(2);
-			TapAfter("\"Factory 1\"", 1);
+			Play.TapAfter("\"Factory 1\"", 1);
 			Assert.True(Play.UntilShown("Tap to screen for play", 5), Play.Screen);
 			Assert.Equal("Factory_1", Application.loadedLevelName);
 			Assert.Equal("Manual,AI", Types);
@@ -192,7 +175,7 @@ namespace Game.Tests
 			Play.TapOn("style=check_box");
 			Assert.Equal(look, GameOptions.instance.LookToClick);
 
-			TapAfter("style=control_page_button", 1);
+			Play.TapAfter("style=control_page_button", 1);
 			Assert.Contains("\"Sound Volume\"", Play.Screen);
 			foreach(string name in new[] { "Sound Volume", "Music Volume" }) {
 				Rect slider = Play.Find("\"" + name + "\"").Value;
@@ -201,7 +184,7 @@ namespace Game.Tests
 			float music = SoundManager.instance.GetComponent<AudioSource>().volume;
 			Assert.True(AudioListener.volume < 0.5f && music < 0.5f, AudioListener.volume + " " + music);
 
-			TapAfter("\"Music Volume\"", 2);
+			Play.TapAfter("\"Music Volume\"", 2);
 			Assert.DoesNotContain("image=options_window", Play.Screen);
 			Strip(3);
 			Assert.True(Play.UntilShown("image=options_panel", 2), Play.Screen);
@@ -225,7 +208,7 @@ namespace Game.Tests
 		{
 			Offline();
 			// The bot's players, with the results a battle leaves.
-			TapAfter("image=gametypes_button", 2);
+			Play.TapAfter("image=gametypes_button", 2);
 			foreach(PlayerConfig player in GameConfig.BattleConfig.Players) {
 				player.Result = player.Type == PlayerType.AI ? GameResult.Lose : GameResult.Win;
 			}

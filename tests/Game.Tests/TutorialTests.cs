@@ -15,7 +15,7 @@ namespace Game.Tests
 		static void Start()
 		{
 			MenuTests.Offline();
-			MenuTests.TapAfter("image=gametypes_button", 3);
+			Play.TapAfter("image=gametypes_button", 3);
 			Assert.True(Play.UntilShown("Tap to screen for play", 5), Play.Screen);
 			Assert.Equal("Tutorial", Application.loadedLevelName);
 		}
@@ -57,7 +57,7 @@ namespace Game.Tests
 
 			// The dummy comes in sight; its button looks at it, a tap on it fires.
 			Ok("Now its time for combat training.");
-			MenuTests.TapAfter("style=button_enemy_1", 1);
+			Play.TapAfter("style=button_enemy_1", 1);
 			Play.Wait(1);
 			Play.TapWorld("Scene/Player/Human_Male_N1(Clone) at (19, 0, -9)");
 			Ok("Firing uses your action points");
