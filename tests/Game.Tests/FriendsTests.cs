@@ -113,7 +113,7 @@ namespace Game.Tests
 		static void LogIn(int _Port)
 		{
 			Play.BootWithPrefs(Path.GetTempFileName(), "--server", "127.0.0.1:" + _Port);
-			string[] window = Window("style=login_window");
+			string[] window = Play.Window("style=login_window");
 			string[] fields = window.Where(l => l.Contains("style=textfield")).ToArray();
 			for(int i = 0; i < 2; ++i) {
 				Play.TapOn(fields[i]);
@@ -121,13 +121,6 @@ namespace Game.Tests
 			}
 			Play.TapOn(window.Last(l => l.StartsWith("button")));
 			Assert.True(Play.Until(() => BUTTON.IsMatch(Play.Screen), 20), Play.Screen);
-		}
-
-		// The trimmed lines in the window after the line that holds _Text.
-		static string[] Window(string _Text)
-		{
-			return Play.Screen.Split('\n').SkipWhile(l => !l.Contains(_Text)).Skip(1)
-				.TakeWhile(l => l.StartsWith("  ")).Select(l => l.Trim()).ToArray();
 		}
 
 		// Game time: the server's answers come in real time.
@@ -140,7 +133,7 @@ namespace Game.Tests
 		static void AddFriend(string _Name)
 		{
 			Play.TapOn("\"ADD FRIENDS\"");
-			Play.TapOn(Window("Enter your friend name to submit request").First(l => l.StartsWith("textfield")));
+			Play.TapOn(Play.Window("Enter your friend name to submit request").First(l => l.StartsWith("textfield")));
 			Play.Type(_Name);
 			Play.TapOn("\"Submit\"");
 			Assert.DoesNotContain("Enter your friend name", Play.Screen);
@@ -160,7 +153,7 @@ namespace Game.Tests
 				TapFriends();
 				// The accept and reject buttons of a row are on its name's line.
 				Func<string, string, string> row = (name, image) =>
-					Window("\"Friends\"").Single(l => l.Contains(image) && l.Contains("," + Play.Find("\"" + name + "\"").Value.y + ","));
+					Play.Window("\"Friends\"").Single(l => l.Contains(image) && l.Contains("," + Play.Find("\"" + name + "\"").Value.y + ","));
 				Play.TapOn(row("bob", "image=accept"));
 				Play.TapOn(row("carol", "image=reject"));
 				Assert.True(Shown("\"1(0)\""), Play.Screen);
@@ -248,7 +241,7 @@ namespace Game.Tests
 				LogIn(port);
 				Assert.True(Shown("\"Message from the server\""), Play.Screen);
 				Play.TapOn("\"Next\"");
-				Play.TapOn(Window("\"Your opinion:\"").First(l => l.StartsWith("textfield")));
+				Play.TapOn(Play.Window("\"Your opinion:\"").First(l => l.StartsWith("textfield")));
 				Play.Type("fine game");
 
 				// The frame of the click draws "sending"; the close comes in a later one.

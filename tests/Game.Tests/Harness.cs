@@ -83,6 +83,18 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// The trimmed lines drawn in the window after the last line holding _Text (its style or a
+		/// line of it).
+		/// </summary>
+		public static string[] Window(string _Text)
+		{
+			string[] lines = Screen.Split('\n');
+			int start = Array.FindLastIndex(lines, l => l.Contains(_Text));
+			Assert.True(start >= 0, "not on screen: " + _Text + "\n" + Screen);
+			return lines.Skip(start + 1).TakeWhile(l => l.StartsWith("  ")).Select(l => l.Trim()).ToArray();
+		}
+
+		/// <summary>
 		/// The trimmed line of the _Index-th control drawn after the last line holding _Text.
 		/// </summary>
 		public static string LineAfter(string _Text, int _Index)

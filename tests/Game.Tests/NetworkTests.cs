@@ -65,7 +65,7 @@ namespace Game.Tests
 
 			// A new start shows the saved name and password (as one '+' a character).
 			Play.BootWithPrefs(prefs, "--server", "127.0.0.1:" + port);
-			string[] fields = Window("login_window").Where(l => l.Contains("style=textfield")).ToArray();
+			string[] fields = Play.Window("style=login_window").Where(l => l.Contains("style=textfield")).ToArray();
 			Assert.Contains("\"bob\"", fields[0]);
 			Assert.Contains("\"++++++\"", fields[1]);
 		}
@@ -221,22 +221,11 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The lines drawn in the window of style _Style.
-		/// </summary>
-		static string[] Window(string _Style)
-		{
-			string[] lines = Play.Screen.Split('\n');
-			int start = Array.FindLastIndex(lines, l => l.Contains("style=" + _Style));
-			Assert.True(start >= 0, "no window " + _Style + "\n" + Play.Screen);
-			return lines.Skip(start + 1).TakeWhile(l => l.StartsWith("  ")).ToArray();
-		}
-
-		/// <summary>
 		/// Taps text field _Index of the window and types _Text into the keyboard it opens.
 		/// </summary>
 		static void Fill(string _Style, int _Index, string _Text)
 		{
-			Play.TapOn(Window(_Style).Where(l => l.Contains("style=textfield")).ElementAt(_Index).Trim());
+			Play.TapOn(Play.Window("style=" + _Style).Where(l => l.Contains("style=textfield")).ElementAt(_Index));
 			Play.Type(_Text);
 		}
 
@@ -245,7 +234,7 @@ namespace Game.Tests
 		/// </summary>
 		static void Submit(string _Style)
 		{
-			Play.TapOn(Window(_Style).Last().Trim());
+			Play.TapOn(Play.Window("style=" + _Style).Last());
 		}
 
 		/// <summary>
