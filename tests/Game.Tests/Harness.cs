@@ -23,6 +23,16 @@ namespace Game.Tests
 	public static class Play
 	{
 		/// <summary>
+		/// The game's socket callbacks run on the thread pool, which the test runner shares (a test
+		/// holds one of its threads while it runs frames): with the few threads that a small machine
+		/// starts with, a callback could wait for seconds, past the game's own network timeouts.
+		/// </summary>
+		static Play()
+		{
+			ThreadPool.SetMinThreads(16, 16);
+		}
+
+		/// <summary>
 		/// A fresh start of the program with empty saved settings, run until the login screen.
 		/// </summary>
 		public static void Boot(params string[] _Args)
