@@ -1,10 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
-using System.Threading;
 using ConsolePlayer;
 using Network;
 using UnityEngine;
@@ -19,87 +16,7 @@ namespace Game.Tests
 		const string PASS = "secret";
 		static readonly Regex BUTTON = new Regex("\"\\d+\\(\\d+\\)\"");
 
-		// An account over a plain socket; answers read with the client's Huffman and PacketReader.
-		sealed class Raw : IDisposable
-		{
-			TcpClient m_Tcp;
-			byte[] m_In = new byte[1 << 16];
-			int m_Length;
-
-			public Raw(int _Port, Packet _Login)
-			{
-				m_Tcp = new TcpClient("127.0.0.1", _Port) { ReceiveTimeout = 5000 };
-				Send(_Login);
-				Next(134);
-			}
-
-			public void Send(Packet _Packet)
-			{
-				byte[] bytes = _Packet.Stream.ToArray();
-				m_Tcp.GetStream().Write(bytes, 0, bytes.Length);
-			}
-
-			// The next packet _Id, those before it skipped.
-			public PacketReader Next(int _Id)
-			{
-				byte[] packet = new byte[256];
-				for(int n = 0; ; m_Length += n) {
-					int end = 0, length = 0;
-					while(Network.Huffman.DecompressOnePacket(m_In, ref end, m_Length, ref packet, ref length)) {
-						Buffer.BlockCopy(m_In, end, m_In, 0, m_Length - end);
-						m_Length -= end;
-						end = 0;
-						if(packet[0] == _Id) {
-							return new PacketReader(packet, length, PacketHandlers.GetHandler(_Id).Length > 0);
-						}
-					}
-					n = m_Tcp.GetStream().Read(m_In, m_Length, m_In.Length - m_Length);
-					Assert.True(n > 0, "closed");
-				}
-			}
-
-			public void Dispose() { m_Tcp.Close(); }
-		}
-
 		static Raw Register(int _Port, string _Name) { return new Raw(_Port, new AccountRegister(_Name, _Name + "@example.com", PASS)); }
-
-		// Between the game and the server; once muted, what the server sends is dropped.
-		sealed class Proxy
-		{
-			public int Port;
-			public volatile bool Mute;
-
-			public Proxy(int _Server)
-			{
-				TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-				listener.Start();
-				Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-				Run(() => {
-					while(true) {
-						Socket game = listener.AcceptSocket();
-						Socket server = new TcpClient("127.0.0.1", _Server).Client;
-						Run(() => Pump(game, server, false));
-						Run(() => Pump(server, game, true));
-					}
-				});
-			}
-
-			static void Run(ThreadStart _Start) { new Thread(_Start) { IsBackground = true }.Start(); }
-
-			void Pump(Socket _From, Socket _To, bool _FromServer)
-			{
-				byte[] buffer = new byte[4096];
-				try {
-					for(int n; (n = _From.Receive(buffer)) > 0;) {
-						if(!(_FromServer && Mute)) {
-							_To.Send(buffer, n, SocketFlags.None);
-						}
-					}
-					_To.Shutdown(SocketShutdown.Both);
-				} catch(Exception) {
-				}
-			}
-		}
 
 		// The server stand-in with the account alice.
 		static int Start(params string[] _Args)
@@ -275,11 +192,11 @@ namespace Game.Tests
 		public void OfflineReplySaysCantConnectAndOkClosesTheDialog()
 		{
 			int port = Start();
-			Proxy proxy = new Proxy(port);
-			LogIn(proxy.Port);
+			Relay relay = new Relay(port);
+			LogIn(relay.Port);
 			Assert.True(Shown("\"Message from the server\""), Play.Screen);
 			Play.TapOn("\"Next\"");
-			proxy.Mute = true;
+			relay.Mute = true;
 			Play.Wait(235);
 			Assert.True(Shown("\"Disconnect from server\"", 10), Play.Screen);
 

@@ -9,6 +9,7 @@ using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using ConsolePlayer;
+using Network;
 using UnityEngine;
 using Xunit;
 
@@ -241,6 +242,118 @@ namespace Game.Tests
 			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 			listener.Stop();
 			return port;
+		}
+	}
+
+	/// <summary>
+	/// An account over a plain socket, made of the client's own packet classes: sends the client's
+	/// packets, reads the server's Huffman coded answers with the client's Huffman and PacketReader.
+	/// </summary>
+	public sealed class Raw : IDisposable
+	{
+		TcpClient m_Client;
+		List<byte> m_Data = new List<byte>();
+		List<byte[]> m_Got = new List<byte[]>();
+
+		public Raw(int _Port, Packet _Login)
+		{
+			m_Client = new TcpClient("127.0.0.1", _Port);
+			Send(_Login);
+			Next(134);
+		}
+
+		public void Send(Packet _Packet)
+		{
+			byte[] bytes = _Packet.Stream.ToArray();
+			m_Client.GetStream().Write(bytes, 0, bytes.Length);
+		}
+
+		public void Send(int _Id, bool _Value)
+		{
+			Packet packet = new Packet(_Id, 2);
+			packet.Stream.Write(_Value);
+			Send(packet);
+		}
+
+		public void Act(string _Json) { Send(new MakeAction(_Json)); }
+
+		void Poll()
+		{
+			while(m_Client.Available > 0) {
+				byte[] buffer = new byte[m_Client.Available];
+				m_Data.AddRange(buffer.Take(m_Client.GetStream().Read(buffer, 0, buffer.Length)));
+			}
+			byte[] src = m_Data.ToArray(), dest = new byte[64];
+			int end = 0, length = 0;
+			while(Huffman.DecompressOnePacket(src, ref end, src.Length, ref dest, ref length)) {
+				m_Got.Add(dest.Take(length).ToArray());
+			}
+			m_Data.RemoveRange(0, end);
+		}
+
+		/// <summary>
+		/// Runs the game's frames until a packet _Id has come; takes it and those before it. It is of
+		/// fixed size unless the client's handler for _Id reads it as dynamic.
+		/// </summary>
+		public PacketReader Next(int _Id)
+		{
+			int i = -1;
+			Play.Until(() => { Poll(); return (i = m_Got.FindIndex(p => p[0] == _Id)) >= 0; });
+			Assert.True(i >= 0, "no packet " + _Id);
+			byte[] packet = m_Got[i];
+			m_Got.RemoveRange(0, i + 1);
+			PacketHandler handler = PacketHandlers.GetHandler(_Id);
+			return new PacketReader(packet, packet.Length, handler == null || handler.Length > 0);
+		}
+
+		public bool Got(int _Id) { Thread.Sleep(100); Poll(); return m_Got.Any(p => p[0] == _Id); }
+
+		public void Dispose() { m_Client.Close(); }
+	}
+
+	/// <summary>
+	/// Between the game client and the server: Cut drops its connections as a lost network does;
+	/// once muted, what the server sends is dropped.
+	/// </summary>
+	public sealed class Relay
+	{
+		List<Socket> m_Open = new List<Socket>();
+		public int Port;
+		public volatile bool Mute;
+
+		public Relay(int _To)
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			Run(() => {
+				while(true) {
+					Socket client = listener.AcceptSocket(), server = new TcpClient("127.0.0.1", _To).Client;
+					lock(m_Open) { m_Open.AddRange(new[] { client, server }); }
+					Run(() => Pump(client, server, false));
+					Run(() => Pump(server, client, true));
+				}
+			});
+		}
+
+		static void Run(ThreadStart _Start) { new Thread(_Start) { IsBackground = true }.Start(); }
+
+		void Pump(Socket _From, Socket _To, bool _FromServer)
+		{
+			byte[] buffer = new byte[4096];
+			try {
+				for(int n; (n = _From.Receive(buffer)) > 0; ) {
+					if(!(_FromServer && Mute)) {
+						_To.Send(buffer, n, SocketFlags.None);
+					}
+				}
+				_To.Shutdown(SocketShutdown.Both);
+			} catch(Exception) { }
+		}
+
+		public void Cut()
+		{
+			lock(m_Open) { m_Open.ForEach(s => s.Shutdown(SocketShutdown.Both)); m_Open.Clear(); }
 		}
 	}
 }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using ConsolePlayer;
@@ -19,115 +17,9 @@ namespace Game.Tests
 	/// </summary>
 	public class OnlineTests
 	{
-		/// <summary>
-		/// The second account: sends the client's packets, reads the server's Huffman coded answers.
-		/// </summary>
-		class Peer : IDisposable
-		{
-			static readonly int[] DYNAMIC = { 134, 1, 16, 23, 221 };
-			TcpClient m_Client;
-			List<byte> m_Data = new List<byte>();
-			List<byte[]> m_Got = new List<byte[]>();
-
-			public Peer(int _Port, Network.Packet _Login)
-			{
-				m_Client = new TcpClient("127.0.0.1", _Port);
-				Send(_Login);
-				Next(134);
-			}
-
-			public void Send(Network.Packet _Packet)
-			{
-				byte[] bytes = _Packet.Stream.ToArray();
-				m_Client.GetStream().Write(bytes, 0, bytes.Length);
-			}
-
-			public void Send(int _Id, bool _Value)
-			{
-				Network.Packet packet = new Network.Packet(_Id, 2);
-				packet.Stream.Write(_Value);
-				Send(packet);
-			}
-
-			public void Act(string _Json) { Send(new Network.MakeAction(_Json)); }
-
-			void Poll()
-			{
-				while(m_Client.Available > 0) {
-					byte[] buffer = new byte[m_Client.Available];
-					m_Data.AddRange(buffer.Take(m_Client.GetStream().Read(buffer, 0, buffer.Length)));
-				}
-				byte[] src = m_Data.ToArray(), dest = new byte[64];
-				int end = 0, length = 0;
-				while(Network.Huffman.DecompressOnePacket(src, ref end, src.Length, ref dest, ref length)) {
-					m_Got.Add(dest.Take(length).ToArray());
-				}
-				m_Data.RemoveRange(0, end);
-			}
-
-			/// <summary>
-			/// Runs the game's frames until a packet _Id has come; takes it and those before it.
-			/// </summary>
-			public Network.PacketReader Next(int _Id)
-			{
-				int i = -1;
-				Play.Until(() => { Poll(); return (i = m_Got.FindIndex(p => p[0] == _Id)) >= 0; });
-				Assert.True(i >= 0, "no packet " + _Id);
-				byte[] packet = m_Got[i];
-				m_Got.RemoveRange(0, i + 1);
-				return new Network.PacketReader(packet, packet.Length, !DYNAMIC.Contains(_Id));
-			}
-
-			public bool Got(int _Id) { Thread.Sleep(100); Poll(); return m_Got.Any(p => p[0] == _Id); }
-
-			public void Dispose() { m_Client.Close(); }
-		}
-
-		/// <summary>
-		/// Between the game client and the server: Cut drops its connections as a lost network does.
-		/// </summary>
-		class Relay
-		{
-			List<Socket> m_Open = new List<Socket>();
-			public int Port;
-
-			public Relay(int _To)
-			{
-				TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-				listener.Start();
-				Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-				Run(() => {
-					while(true) {
-						Socket client = listener.AcceptSocket(), server = new TcpClient("127.0.0.1", _To).Client;
-						lock(m_Open) { m_Open.AddRange(new[] { client, server }); }
-						Run(() => Pump(client, server));
-						Run(() => Pump(server, client));
-					}
-				});
-			}
-
-			static void Run(ThreadStart _Start) { new Thread(_Start) { IsBackground = true }.Start(); }
-
-			static void Pump(Socket _From, Socket _To)
-			{
-				byte[] buffer = new byte[4096];
-				try {
-					for(int n; (n = _From.Receive(buffer)) > 0; ) {
-						_To.Send(buffer, n, SocketFlags.None);
-					}
-					_To.Shutdown(SocketShutdown.Both);
-				} catch(Exception) { }
-			}
-
-			public void Cut()
-			{
-				lock(m_Open) { m_Open.ForEach(s => s.Shutdown(SocketShutdown.Both)); m_Open.Clear(); }
-			}
-		}
-
 		int m_Port;
 		Relay m_Relay;
-		Peer m_Peer;
+		Raw m_Peer;
 		string m_Prefs = Path.GetTempFileName();
 
 		static void Shown(string _Text, float _Seconds = 30)
@@ -163,7 +55,7 @@ namespace Game.Tests
 			Play.TapOn(Play.Screen.Split('\n').Last(l => l.Contains("button")).Trim());
 			Shown("image=buttons_panel");
 			Play.Wait(2);
-			m_Peer = new Peer(m_Port, new Network.AccountRegister("peer", "peer@mail.com", "pass123"));
+			m_Peer = new Raw(m_Port, new Network.AccountRegister("peer", "peer@mail.com", "pass123"));
 		}
 
 		/// <summary>
@@ -256,7 +148,7 @@ namespace Game.Tests
 			Shown("Waiting players: 1 sec");
 			Shown("image=you_won");
 			Thread.Sleep(100);
-			Network.PacketReader statistic = new Peer(m_Port, new Network.AccountLogin("host", "pass123")).Next(131);
+			Network.PacketReader statistic = new Raw(m_Port, new Network.AccountLogin("host", "pass123")).Next(131);
 			Assert.Equal(1, statistic.ReadInt32());
 		}
 
