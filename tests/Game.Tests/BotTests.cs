@@ -122,6 +122,7 @@ namespace Game.Tests
 		{
 			using(Printed log = new Printed()) {
 				StartBotBattle();
+				Assert.Equal("Manual,AI", MenuTests.Types);
 
 				// The camera follows the bot's units: it looks at one of them while it walks.
 				bool followed = false;

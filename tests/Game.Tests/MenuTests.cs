@@ -34,7 +34,7 @@ namespace Game.Tests
 		/// <summary>
 		/// The players' types.
 		/// </summary>
-		static string Types { get { return string.Join(",", GameConfig.BattleConfig.Players.Select(p => p.Type.ToString())); } }
+		internal static string Types { get { return string.Join(",", GameConfig.BattleConfig.Players.Select(p => p.Type.ToString())); } }
 
 		static Rect Ring { get { return Play.Find("image=target_ring_1").Value; } }
 
@@ -139,19 +139,6 @@ namespace Game.Tests
 			Assert.DoesNotContain("image=Levels/Level0/Image", Play.Screen);
 			Assert.Equal("OldCity_1", Application.loadedLevelName);
 			Assert.Equal("Manual,Manual", Types);
-		}
-
-		[Fact]
-		public void BotBattleLoadsTheChosenLocation()
-		{
-			Offline();
-			Play.TapAfter("image=gametypes_button", 2);
-			Assert.True(Play.UntilShown("Select location on planet", 5), Play.Screen);
-			Play.Wait(2);
-			Play.TapAfter("\"Factory 1\"", 1);
-			Assert.True(Play.UntilShown("Tap to screen for play", 5), Play.Screen);
-			Assert.Equal("Factory_1", Application.loadedLevelName);
-			Assert.Equal("Manual,AI", Types);
 		}
 
 		/// <summary>
