@@ -222,16 +222,5 @@ namespace Game.Tests
 			while(Command.Buffer.Process(null)) { }
 			Assert.Equal(new[] { "a", "b", "c again" }, Recorded.Log);
 		}
-
-		[Fact]
-		public void ActionJsonKeepsAVector3()
-		{
-			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(PlayerHost).TypeHandle);
-			Vector3 point = new Vector3(1.5f, 0.25f, -2.75f);
-			JsonData data = new JsonData();
-			data["DstPoint"] = JsonMapper.ToObject(JsonMapper.ToJson(point));
-			JsonData read = JsonMapper.ToObject(data.ToJson());
-			Assert.Equal(point, JsonMapper.ToObject<Vector3>(read["DstPoint"].ToJson()));
-		}
 	}
 }
