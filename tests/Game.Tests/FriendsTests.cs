@@ -81,25 +81,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AddFriendsAsksForANameAndSendsTheRequest()
-		{
-			int port = Start("--dialog", "0");
-			using(Raw bob = Register(port, "bob")) {
-				LogIn(port);
-				TapFriends();
-				AddFriend("bob");
-
-				// bob's list: no friends, one invitation, from alice, to answer (0).
-				PacketReader list = bob.Next(23);
-				Assert.Equal(new object[] { 0, 1, "alice", (byte)0 },
-					new object[] { list.ReadInt32(), list.ReadInt32(), list.ReadStringSafe(30), list.ReadByte() });
-				Assert.True(Shown("\"Wait\""), Play.Screen);
-				Assert.Contains("\"0(1)\"", Play.Screen);
-				Assert.DoesNotContain("image=accept", Play.Screen);
-			}
-		}
-
-		[Fact]
 		public void FriendRequestAnswersAreShown()
 		{
 			int port = Start("--dialog", "0");
@@ -110,7 +91,13 @@ namespace Game.Tests
 				Assert.True(Shown("\"User nobody not found\""), Play.Screen);
 				Play.TapOn("\"OK\"");
 				AddFriend("bob");
+				// bob's list: no friends, one invitation, from alice, to answer (0).
+				PacketReader list = bob.Next(23);
+				Assert.Equal(new object[] { 0, 1, "alice", (byte)0 },
+					new object[] { list.ReadInt32(), list.ReadInt32(), list.ReadStringSafe(30), list.ReadByte() });
 				Assert.True(Shown("\"Wait\""), Play.Screen);
+				Assert.Contains("\"0(1)\"", Play.Screen);
+				Assert.DoesNotContain("image=accept", Play.Screen);
 				AddFriend("bob");
 				Assert.True(Shown("\"You already sent invitation to bob\""), Play.Screen);
 				Play.TapOn("\"OK\"");
