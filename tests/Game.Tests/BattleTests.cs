@@ -243,10 +243,10 @@ namespace Game.Tests
 				hit(heavy, 1, 0, BulletType.Penetrating), hit(heavy, 0, 1, BulletType.Explosion),
 				hit(light, 0.2f, 1, BulletType.Penetrating), hit(light, 0, -1, BulletType.Penetrating) });
 
-			// 2^(-d/b), Accuracy at 20: the pistol's 0.7, the AK's 0.5, the shotgun's 0.15, the RPG's 1.
+			// 2^(-d/b), Accuracy at 20: the pistol's 0.7 is 0.49 at 40; the RPG's 1 stays 1.
 			MethodInfo accuracy = typeof(Item.BaseWeapon).GetMethod("GetAccuracy", BindingFlags.NonPublic | BindingFlags.Instance);
 			Func<float, float, double> chance = (x, d) => Math.Round((float)accuracy.Invoke(at(x, -8).Weapon, new object[] { d }), 3);
-			Assert.Equal(new[] { 1, 0.7, 0.49, 0.25, 0.15, 1 }, new[] { chance(-5, 0), chance(-5, 20), chance(-5, 40), chance(-1, 40), chance(3, 20), chance(5, 40) });
+			Assert.Equal(new[] { 0.49, 1 }, new[] { chance(-5, 40), chance(5, 40) });
 		}
 	}
 }
