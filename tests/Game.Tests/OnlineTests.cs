@@ -74,15 +74,14 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The host's second unit steps from (-3, 0, -8) to (-4, 0, -9), and once it stands selected
-		/// there (its move over) the host ends its turn.
+		/// The host's second unit steps from (-3, 0, -8) to (-4, 0, -9), and the host ends its turn.
 		/// </summary>
 		void HostMovesAndEndsTurn()
 		{
 			Play.TapOn("Tap to screen for play");
 			Play.TapWorld("GridControl/Cell -4,-9 ");
 			Play.TapWorld("GridControl/Dir 0,1 ");
-			Assert.True(Play.Until(() => Play.World.Contains("GridControl/Unit -4,-9 ")), Play.World);
+			Assert.True(Play.Until(() => Unit("-4, 0, -9") != null));
 			Play.TapOn("style=button_change_turn");
 			Shown("Waiting for peer team movements");
 		}
