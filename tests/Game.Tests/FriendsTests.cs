@@ -71,10 +71,12 @@ namespace Game.Tests
 				// The accept and reject buttons of a row are on its name's line.
 				Func<string, string, string> row = (name, image) =>
 					Play.Window("\"Friends\"").Single(l => l.Contains(image) && l.Contains("," + Play.Find("\"" + name + "\"").Value.y + ","));
+				// Each tap once the list of the last answer is drawn (a new list between the touch's
+				// frames would take the tap).
 				Play.TapOn(row("bob", "image=accept"));
+				Assert.True(Shown("\"Online\""), Play.Screen);
 				Play.TapOn(row("carol", "image=reject"));
 				Assert.True(Shown("\"1(0)\""), Play.Screen);
-				Assert.Contains("\"Online\"", Play.Screen);
 				Assert.DoesNotContain("carol", Play.Screen);
 				Assert.DoesNotContain("image=accept", Play.Screen);
 			}
