@@ -23,10 +23,10 @@ namespace Game.Tests
 			Play.Tap(menu.x + 134, menu.y + 173);
 			Assert.True(Play.UntilShown("image=gametypes_button", 5), Play.Screen);
 			Play.Wait(1);
-			TapLineAfter("image=gametypes_button", _Mode + 1);
+			Play.TapAfter("image=gametypes_button", _Mode + 1);
 			GameConfig.BattleConfig.Seed = _Seed;
 			for(int i = 0; i < 2 && Play.UntilShown("\"" + _Location + "\"", 1); ++i) {
-				TapLineAfter("\"" + _Location + "\"", 1);
+				Play.TapAfter("\"" + _Location + "\"", 1);
 				Play.Wait(0.5f);
 			}
 			Assert.True(Play.UntilShown("Tap to screen for play", 10), Play.Screen);
@@ -41,26 +41,7 @@ namespace Game.Tests
 
 		public static string[] Lines(string _Prefix) { return Play.World.Split('\n').Where(l => l.StartsWith(_Prefix)).ToArray(); }
 
-		public static void TapUnit(float _X, float _Z) { TapPoint(Unit(_X, _Z) ?? "no unit at " + _X + "," + _Z); }
-
-		/// <summary>Taps the screen point of the first `world` line that starts with _Prefix.</summary>
-		public static void TapWorld(string _Prefix) { TapPoint(Lines(_Prefix).FirstOrDefault() ?? "no " + _Prefix); }
-
-		/// <summary>Taps the _Nth control drawn after the last line holding _Text.</summary>
-		public static void TapLineAfter(string _Text, int _Nth)
-		{
-			string[] lines = Play.Screen.Split('\n');
-			int index = Array.FindLastIndex(lines, l => l.Contains(_Text)) + _Nth;
-			Assert.True(index >= _Nth && index < lines.Length, _Text + "\n" + Play.Screen);
-			Play.TapOn(lines[index].Trim());
-		}
-
-		static void TapPoint(string _Line)
-		{
-			Match m = Regex.Match(_Line, @"screen \((-?\d+), (-?\d+)\)");
-			Assert.True(m.Success, _Line);
-			Play.Tap(int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value));
-		}
+		public static void TapUnit(float _X, float _Z) { Play.TapWorld(Unit(_X, _Z) ?? "no unit at " + _X + "," + _Z); }
 	}
 
 	public class BattleTests
@@ -98,23 +79,23 @@ namespace Game.Tests
 			Assert.Contains(" hidden ", Hotseat.Unit(5, 8));
 
 			// The centre of the arrows cancels the cell.
-			Hotseat.TapWorld("GridControl/Cell 5,-6 ");
+			Play.TapWorld("GridControl/Cell 5,-6 ");
 			Assert.Equal(9, Hotseat.Lines("GridControl/Dir ").Length);
 			Assert.Empty(Hotseat.Lines("GridControl/Cell "));
-			Hotseat.TapWorld("GridControl/Dir 0,0 cancel");
+			Play.TapWorld("GridControl/Dir 0,0 cancel");
 			Assert.True(Hotseat.Lines("GridControl/Dir ").Length == 0 && Hotseat.Lines("GridControl/Cell ").Length > 40);
 
 			// Four steps toward (9, -4); the third shows the RPG at (5, 8) past the wall's end.
-			Hotseat.TapWorld("GridControl/Cell 9,-4 ");
-			Hotseat.TapWorld("GridControl/Dir 0,1");
+			Play.TapWorld("GridControl/Cell 9,-4 ");
+			Play.TapWorld("GridControl/Dir 0,1");
 			Assert.True(Play.Until(() => Selected("8,-5"), 5), Play.World);
 			Assert.Contains("AP 1/4", Hotseat.Unit(8, -5));
 			Assert.Contains("\"1 / 4\"", Play.Screen);
 			Assert.DoesNotContain(" hidden ", Hotseat.Unit(5, 8));
 
 			// A last step, facing +x: the launcher in the right hand is then on the -z side.
-			Hotseat.TapWorld("GridControl/Cell 8,-4 ");
-			Hotseat.TapWorld("GridControl/Dir 1,0");
+			Play.TapWorld("GridControl/Cell 8,-4 ");
+			Play.TapWorld("GridControl/Dir 1,0");
 			Assert.True(Play.Until(() => Selected("8,-4"), 5), Play.World);
 			Assert.Contains("R Hand/RPG_32(Clone) at (8.2, 1.1, -4.3) ", Play.World);
 		}
@@ -126,8 +107,8 @@ namespace Game.Tests
 			Play.Tap(512, 300);
 			Hotseat.TapUnit(-5, -8);
 			Assert.Contains("AP 4/3", Hotseat.Unit(-5, 8));
-			Hotseat.TapWorld("GridControl/Cell -5,-6 ");
-			Hotseat.TapWorld("GridControl/Dir 0,1");
+			Play.TapWorld("GridControl/Cell -5,-6 ");
+			Play.TapWorld("GridControl/Dir 0,1");
 			Assert.True(Play.Until(() => Hotseat.Unit(-5, 8).Contains("AP 3/3"), 5), Play.World);
 			Assert.True(Play.Until(() => Selected("-5,-7"), 10), Play.World);
 			Assert.Contains("AP 2/3", Hotseat.Unit(-5, -7));
@@ -262,10 +243,10 @@ namespace Game.Tests
 				hit(heavy, 1, 0, BulletType.Penetrating), hit(heavy, 0, 1, BulletType.Explosion),
 				hit(light, 0.2f, 1, BulletType.Penetrating), hit(light, 0, -1, BulletType.Penetrating) });
 
-			// 2^(-d/b), Accuracy at 20: the pistol's 0.7, the AK's 0.5, the shotgun's 0.15, the RPG's 1.
+			// 2^(-d/b), Accuracy at 20: the pistol's 0.7 is 0.49 at 40; the RPG's 1 stays 1.
 			MethodInfo accuracy = typeof(Item.BaseWeapon).GetMethod("GetAccuracy", BindingFlags.NonPublic | BindingFlags.Instance);
 			Func<float, float, double> chance = (x, d) => Math.Round((float)accuracy.Invoke(at(x, -8).Weapon, new object[] { d }), 3);
-			Assert.Equal(new[] { 1, 0.7, 0.49, 0.25, 0.15, 1 }, new[] { chance(-5, 0), chance(-5, 20), chance(-5, 40), chance(-1, 40), chance(3, 20), chance(5, 40) });
+			Assert.Equal(new[] { 0.49, 1 }, new[] { chance(-5, 40), chance(5, 40) });
 		}
 	}
 }

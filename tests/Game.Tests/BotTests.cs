@@ -63,17 +63,6 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Taps the screen point of the first line of `world` that starts with _Prefix.
-		/// </summary>
-		public static void TapWorld(string _Prefix)
-		{
-			string line = Play.World.Split('\n').FirstOrDefault(l => l.StartsWith(_Prefix));
-			Assert.True(line != null, "not in the world: " + _Prefix);
-			Match m = Regex.Match(line, @"screen \((-?[\d.]+), (-?[\d.]+)\)");
-			Play.Tap(Number(m.Groups[1].Value), Number(m.Groups[2].Value));
-		}
-
-		/// <summary>
 		/// Offline, versus, the bot, Factory 1: the battle up to the player's splash.
 		/// </summary>
 		public static void StartBotBattle(params string[] _Args)
@@ -99,10 +88,10 @@ namespace Game.Tests
 		/// </summary>
 		public static void Move(int _FromX, int _FromZ, int _ToX, int _ToZ)
 		{
-			TapWorld(string.Format("Scene/Player/Human_Male_N1(Clone) at ({0}, 0, {1})", _FromX, _FromZ));
-			TapWorld(string.Format("GridControl/Cell {0},{1} AP", _ToX, _ToZ));
-			TapWorld("GridControl/Dir 0,1");
-			Assert.True(Until(() => UnitAt(0, _ToX, _ToZ) != null, 10));
+			Play.TapWorld(string.Format("Scene/Player/Human_Male_N1(Clone) at ({0}, 0, {1})", _FromX, _FromZ));
+			Play.TapWorld(string.Format("GridControl/Cell {0},{1} AP", _ToX, _ToZ));
+			Play.TapWorld("GridControl/Dir 0,1");
+			Assert.True(Play.Until(() => UnitAt(0, _ToX, _ToZ) != null, 10));
 		}
 
 		/// <summary>
@@ -113,19 +102,8 @@ namespace Game.Tests
 		{
 			Play.TapOn("style=button_change_turn");
 			Assert.Contains("Waiting for angry bot team movements", Play.Screen);
-			Assert.True(Until(() => { _Watch(); return Play.Screen.Contains("Tap to screen for play"); }, 200), Play.Screen);
+			Assert.True(Play.Until(() => { _Watch(); return Play.Screen.Contains("Tap to screen for play"); }, 200), Play.Screen);
 			Play.TapOn("Tap to screen for play");
-		}
-
-		/// <summary>
-		/// Play.Until without the pause for the network: these battles are offline.
-		/// </summary>
-		public static bool Until(Func<bool> _Condition, float _Seconds)
-		{
-			for(float t = 0; t < _Seconds && !_Condition(); t += 0.1f) {
-				Play.Wait(0.1f);
-			}
-			return _Condition();
 		}
 
 		/// <summary>
@@ -144,6 +122,7 @@ namespace Game.Tests
 		{
 			using(Printed log = new Printed()) {
 				StartBotBattle();
+				Assert.Equal("Manual,AI", MenuTests.Types);
 
 				// The camera follows the bot's units: it looks at one of them while it walks.
 				bool followed = false;

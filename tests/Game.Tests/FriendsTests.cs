@@ -1,10 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
-using System.Threading;
 using ConsolePlayer;
 using Network;
 using UnityEngine;
@@ -19,87 +16,7 @@ namespace Game.Tests
 		const string PASS = "secret";
 		static readonly Regex BUTTON = new Regex("\"\\d+\\(\\d+\\)\"");
 
-		// An account over a plain socket; answers read with the client's Huffman and PacketReader.
-		sealed class Raw : IDisposable
-		{
-			TcpClient m_Tcp;
-			byte[] m_In = new byte[1 << 16];
-			int m_Length;
-
-			public Raw(int _Port, Packet _Login)
-			{
-				m_Tcp = new TcpClient("127.0.0.1", _Port) { ReceiveTimeout = 5000 };
-				Send(_Login);
-				Next(134);
-			}
-
-			public void Send(Packet _Packet)
-			{
-				byte[] bytes = _Packet.Stream.ToArray();
-				m_Tcp.GetStream().Write(bytes, 0, bytes.Length);
-			}
-
-			// The next packet _Id, those before it skipped.
-			public PacketReader Next(int _Id)
-			{
-				byte[] packet = new byte[256];
-				for(int n = 0; ; m_Length += n) {
-					int end = 0, length = 0;
-					while(Network.Huffman.DecompressOnePacket(m_In, ref end, m_Length, ref packet, ref length)) {
-						Buffer.BlockCopy(m_In, end, m_In, 0, m_Length - end);
-						m_Length -= end;
-						end = 0;
-						if(packet[0] == _Id) {
-							return new PacketReader(packet, length, PacketHandlers.GetHandler(_Id).Length > 0);
-						}
-					}
-					n = m_Tcp.GetStream().Read(m_In, m_Length, m_In.Length - m_Length);
-					Assert.True(n > 0, "closed");
-				}
-			}
-
-			public void Dispose() { m_Tcp.Close(); }
-		}
-
 		static Raw Register(int _Port, string _Name) { return new Raw(_Port, new AccountRegister(_Name, _Name + "@example.com", PASS)); }
-
-		// Between the game and the server; once muted, what the server sends is dropped.
-		sealed class Proxy
-		{
-			public int Port;
-			public volatile bool Mute;
-
-			public Proxy(int _Server)
-			{
-				TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-				listener.Start();
-				Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-				Run(() => {
-					while(true) {
-						Socket game = listener.AcceptSocket();
-						Socket server = new TcpClient("127.0.0.1", _Server).Client;
-						Run(() => Pump(game, server, false));
-						Run(() => Pump(server, game, true));
-					}
-				});
-			}
-
-			static void Run(ThreadStart _Start) { new Thread(_Start) { IsBackground = true }.Start(); }
-
-			void Pump(Socket _From, Socket _To, bool _FromServer)
-			{
-				byte[] buffer = new byte[4096];
-				try {
-					for(int n; (n = _From.Receive(buffer)) > 0;) {
-						if(!(_FromServer && Mute)) {
-							_To.Send(buffer, n, SocketFlags.None);
-						}
-					}
-					_To.Shutdown(SocketShutdown.Both);
-				} catch(Exception) {
-				}
-			}
-		}
 
 		// The server stand-in with the account alice.
 		static int Start(params string[] _Args)
@@ -113,7 +30,7 @@ namespace Game.Tests
 		static void LogIn(int _Port)
 		{
 			Play.BootWithPrefs(Path.GetTempFileName(), "--server", "127.0.0.1:" + _Port);
-			string[] window = Window("style=login_window");
+			string[] window = Play.Window("style=login_window");
 			string[] fields = window.Where(l => l.Contains("style=textfield")).ToArray();
 			for(int i = 0; i < 2; ++i) {
 				Play.TapOn(fields[i]);
@@ -121,13 +38,6 @@ namespace Game.Tests
 			}
 			Play.TapOn(window.Last(l => l.StartsWith("button")));
 			Assert.True(Play.Until(() => BUTTON.IsMatch(Play.Screen), 20), Play.Screen);
-		}
-
-		// The trimmed lines in the window after the line that holds _Text.
-		static string[] Window(string _Text)
-		{
-			return Play.Screen.Split('\n').SkipWhile(l => !l.Contains(_Text)).Skip(1)
-				.TakeWhile(l => l.StartsWith("  ")).Select(l => l.Trim()).ToArray();
 		}
 
 		// Game time: the server's answers come in real time.
@@ -140,7 +50,7 @@ namespace Game.Tests
 		static void AddFriend(string _Name)
 		{
 			Play.TapOn("\"ADD FRIENDS\"");
-			Play.TapOn(Window("Enter your friend name to submit request").First(l => l.StartsWith("textfield")));
+			Play.TapOn(Play.Window("Enter your friend name to submit request").First(l => l.StartsWith("textfield")));
 			Play.Type(_Name);
 			Play.TapOn("\"Submit\"");
 			Assert.DoesNotContain("Enter your friend name", Play.Screen);
@@ -160,31 +70,14 @@ namespace Game.Tests
 				TapFriends();
 				// The accept and reject buttons of a row are on its name's line.
 				Func<string, string, string> row = (name, image) =>
-					Window("\"Friends\"").Single(l => l.Contains(image) && l.Contains("," + Play.Find("\"" + name + "\"").Value.y + ","));
+					Play.Window("\"Friends\"").Single(l => l.Contains(image) && l.Contains("," + Play.Find("\"" + name + "\"").Value.y + ","));
+				// Each tap once the list of the last answer is drawn (a new list between the touch's
+				// frames would take the tap).
 				Play.TapOn(row("bob", "image=accept"));
+				Assert.True(Shown("\"Online\""), Play.Screen);
 				Play.TapOn(row("carol", "image=reject"));
 				Assert.True(Shown("\"1(0)\""), Play.Screen);
-				Assert.Contains("\"Online\"", Play.Screen);
 				Assert.DoesNotContain("carol", Play.Screen);
-				Assert.DoesNotContain("image=accept", Play.Screen);
-			}
-		}
-
-		[Fact]
-		public void AddFriendsAsksForANameAndSendsTheRequest()
-		{
-			int port = Start("--dialog", "0");
-			using(Raw bob = Register(port, "bob")) {
-				LogIn(port);
-				TapFriends();
-				AddFriend("bob");
-
-				// bob's list: no friends, one invitation, from alice, to answer (0).
-				PacketReader list = bob.Next(23);
-				Assert.Equal(new object[] { 0, 1, "alice", (byte)0 },
-					new object[] { list.ReadInt32(), list.ReadInt32(), list.ReadStringSafe(30), list.ReadByte() });
-				Assert.True(Shown("\"Wait\""), Play.Screen);
-				Assert.Contains("\"0(1)\"", Play.Screen);
 				Assert.DoesNotContain("image=accept", Play.Screen);
 			}
 		}
@@ -200,7 +93,13 @@ namespace Game.Tests
 				Assert.True(Shown("\"User nobody not found\""), Play.Screen);
 				Play.TapOn("\"OK\"");
 				AddFriend("bob");
+				// bob's list: no friends, one invitation, from alice, to answer (0).
+				PacketReader list = bob.Next(23);
+				Assert.Equal(new object[] { 0, 1, "alice", (byte)0 },
+					new object[] { list.ReadInt32(), list.ReadInt32(), list.ReadStringSafe(30), list.ReadByte() });
 				Assert.True(Shown("\"Wait\""), Play.Screen);
+				Assert.Contains("\"0(1)\"", Play.Screen);
+				Assert.DoesNotContain("image=accept", Play.Screen);
 				AddFriend("bob");
 				Assert.True(Shown("\"You already sent invitation to bob\""), Play.Screen);
 				Play.TapOn("\"OK\"");
@@ -248,7 +147,7 @@ namespace Game.Tests
 				LogIn(port);
 				Assert.True(Shown("\"Message from the server\""), Play.Screen);
 				Play.TapOn("\"Next\"");
-				Play.TapOn(Window("\"Your opinion:\"").First(l => l.StartsWith("textfield")));
+				Play.TapOn(Play.Window("\"Your opinion:\"").First(l => l.StartsWith("textfield")));
 				Play.Type("fine game");
 
 				// The frame of the click draws "sending"; the close comes in a later one.
@@ -282,11 +181,11 @@ namespace Game.Tests
 		public void OfflineReplySaysCantConnectAndOkClosesTheDialog()
 		{
 			int port = Start();
-			Proxy proxy = new Proxy(port);
-			LogIn(proxy.Port);
+			Relay relay = new Relay(port);
+			LogIn(relay.Port);
 			Assert.True(Shown("\"Message from the server\""), Play.Screen);
 			Play.TapOn("\"Next\"");
-			proxy.Mute = true;
+			relay.Mute = true;
 			Play.Wait(235);
 			Assert.True(Shown("\"Disconnect from server\"", 10), Play.Screen);
 
