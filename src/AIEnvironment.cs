@@ -42,6 +42,11 @@ public class AIEnvironment : MonoBehaviour
 	{
 		EventSink.UnitRemoved += EventSink_UnitRemoved;
 	}
+	
+	void OnDestroy()
+	{
+		EventSink.UnitRemoved -= EventSink_UnitRemoved;
+	}
 	// Update is called once per frame
 	void Update()
 	{

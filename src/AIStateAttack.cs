@@ -122,8 +122,8 @@ public class AIStateAttack : MonoBehaviour, IAIState
         List<CellID> hidePath = AIEnvironment.instance.FindHidePath(m_Mobile);
         if (hidePath != null && hidePath.Count > 1)
         {
-			// Facing comes from the cell before the last, less the normalized last cell position.
-			Vector3 shootPos = Router.instance.GetCoordAtCell(hidePath[hidePath.Count - 2]) - Router.instance.GetCoordAtCell(hidePath[hidePath.Count - 1]).normalized;
+			// Facing is the direction from the last cell back to the cell before it.
+			Vector3 shootPos = (Router.instance.GetCoordAtCell(hidePath[hidePath.Count - 2]) - Router.instance.GetCoordAtCell(hidePath[hidePath.Count - 1])).normalized;
             Debug.Log("Move to hide point " + hidePath[hidePath.Count - 1] + " from " +
                                             Router.instance.GetCellAtCoords(m_Mobile.Position));
             (m_Mobile.Owner as PlayerBase).MobileMove(m_Mobile, Router.instance.GetCoordAtCell(hidePath[hidePath.Count - 1]), shootPos);

@@ -47,9 +47,10 @@ public class AIStateMoveToCover : IAIState
                 List<CellID> path = cover.PathToCover;
                 // Keeps the weapon's fire cost in reserve so the unit can still react after
                 // moving, except on a brain's first turn (stamp 0).
-                int useAP = m_Mobile.AP - GetReactionPoints();
+                int useAP = Mathf.Max(m_Mobile.AP - GetReactionPoints(), 0);
                 // A path includes the start cell, so AP steps need AP+1 cells. With AP 6 and
-                // reaction cost 2, the path is trimmed to 5 cells.
+                // reaction cost 2, the path is trimmed to 5 cells; with AP at or below the cost, to
+                // the start cell alone, and the turn ends there.
                 if ( path.Count > useAP + 1)
                 path = path.GetRange( 0, useAP+1 );//trim path by AP
 
@@ -59,6 +60,11 @@ public class AIStateMoveToCover : IAIState
                 // Setting TargetCover also marks this unit as the cover point's occupant through
                 // the Brain setter.
                 m_Brain.TargetCover = cover.Cover;
+                if ( path.Count < 2)
+                {
+                    m_DelayExit = MOVETOCOVER_TURN_FINISHED;
+                    return;
+                }
                 // path[1] is the first cell after the current one; each MobileMove advances a
                 // single cell and MakeTick issues the next step.
                 Vector3 dstPoint = Router.instance.GetCoordAtCell( path[1] );
@@ -74,9 +80,14 @@ public class AIStateMoveToCover : IAIState
             List<CellID> path = Router.instance.GeneratePath(m_Self.transform.position, m_Brain.TargetCover.transform.position, false);
             if (path != null && path.Count > 0)
             {
-                int useAP = m_Mobile.AP - GetReactionPoints();
+                int useAP = Mathf.Max(m_Mobile.AP - GetReactionPoints(), 0);
                 if (path.Count > useAP + 1)
                 path = path.GetRange(0, useAP + 1);//trim path by AP
+                if (path.Count < 2)
+                {
+                    m_DelayExit = MOVETOCOVER_TURN_FINISHED;
+                    return;
+                }
 
                 if (DebugRenderer.instance != null)
                     DebugRenderer.instance.AddCells(path, Color.green);

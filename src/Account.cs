@@ -7,7 +7,8 @@ public class Account
     public static Account m_instance = null;
     public Account()
     {
-        // Load account information
+        // Load account information. Only a password that an older build stored is found here;
+        // setting the password removes it from the preferences.
         m_Login = UnityEngine.PlayerPrefs.GetString("m_Login", String.Empty);
         m_Password = UnityEngine.PlayerPrefs.GetString("m_Password", String.Empty);
     }
@@ -50,7 +51,8 @@ public class Account
         set
         {
             m_Password = value;
-            UnityEngine.PlayerPrefs.SetString("m_Password", m_Password);
+            // Kept in memory only: the preferences are plain text that others can read.
+            UnityEngine.PlayerPrefs.DeleteKey("m_Password");
         }
     }
 

@@ -26,7 +26,7 @@ public class ActionsPool : MonoBehaviour
     {
         get
         {
-            return (m_Actions.Count > 0) ? m_Actions[m_Current] : null;
+            return (m_Current != -1) ? m_Actions[m_Current] : null;
         }
     }
     #endregion
@@ -118,7 +118,8 @@ public class ActionsPool : MonoBehaviour
 	
     void Update()
     {
-        if (m_Actions.Count > 0)
+        // Actions added while none is current wait for the next Push.
+        if (m_Current != -1)
         {
             m_Actions[m_Current].UpdateAction();
         }

@@ -83,6 +83,9 @@ public class GUIPanel : MonoBehaviour
 			return;
 		}
 		if (!Enable) {
+			// A hidden panel gives the camera the whole screen back.
+			if(m_Update)
+				ValidateCamera();
 			return;
 		}
 		if (!GUIManager.instance.PrepareGUI(0)) {

@@ -44,8 +44,8 @@ public class MenuLogin : MonoBehaviour
 		// The popup window needs an id distinct from the menu window, which uses GetInstanceID.
 		// The login and register popups share this id, so only one of them is drawn at a time.
 		m_PopupID = GUIManager.instance.UniqueId;
-		// Pre-fills the login fields with the credentials saved by the last successful login or
-		// registration.
+		// Pre-fills the login fields with the name saved by the last successful login or
+		// registration, and the password of this run's last one.
 		m_LoginUser = Account.instance.Login;
 		m_LoginPass = Account.instance.Password;
 		

@@ -265,6 +265,9 @@ public class Mobile : MonoBehaviour
 		if (IsMoving)
 		{
 			m_Path.Clear ();
+			// Between two cells the old one is already free: the unit holds the cell it stands in.
+			if (m_IsMoving)
+				UpdateCellRoute(true);
 			m_IsMoving = false;
 		}
 	}

@@ -433,6 +433,9 @@ public class PlayerManual : PlayerBase, IGUICallback, ICamera
             if (m_UnitsList[i] == m_Selected)
                 break;
         }
+        // With no unit selected the search starts from the first one.
+        if (i == m_UnitsList.Count)
+            i = -1;
 
         for (int _i = 0; _i < m_UnitsList.Count; _i++)
         {

@@ -111,7 +111,7 @@ public class Scene : MonoBehaviour, Action.IAction
 	}
 	void EndTimedEvent()
 	{
-		if(GameConfig.BattleConfig.Players.Length <= 0)
+		if(null == GameConfig.BattleConfig.Players || GameConfig.BattleConfig.Players.Length <= 0)
 		{ return; }
 		
 		if(GameConfig.GameType == GameType.Network)

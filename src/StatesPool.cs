@@ -15,7 +15,7 @@ public class StatesPool<T>
 	private ChangeState m_change;
 	private float m_time;
 	
-	private SortedList m_states = new SortedList();
+	private SortedList m_states = new SortedList(new LaterOnTie());
 		
 	public T state
 	{ get { return m_state; } }
@@ -37,8 +37,7 @@ public class StatesPool<T>
 		// Times build on one another: each add is delta seconds after the previous one, counting
 		// from begin or the last set.
 		m_time += _delta;
-		// SortedList throws on a duplicate key, so two states scheduled for the same time cannot
-		// both be added.
+		// States scheduled for the same time are all kept, in the order they were added.
 		m_states.Add(m_time, _state);
 	}
 
@@ -69,5 +68,18 @@ public class StatesPool<T>
 		
 		if(m_update != null)
 		{ m_update(m_state); }
+	}
+
+	/// <summary>
+	/// Orders times, a time already in the list before an equal new one, so that no time is a
+	/// duplicate key.
+	/// </summary>
+	private class LaterOnTie : IComparer
+	{
+		public int Compare(object _x, object _y)
+		{
+			int order = ((float)_x).CompareTo((float)_y);
+			return order != 0 ? order : -1;
+		}
 	}
 }

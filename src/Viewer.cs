@@ -387,9 +387,9 @@ public class Viewer : MonoBehaviour
 		up.y = 0.0f;
 		Vector3 right = m_CurPosState.rotation * Vector3.right;
 		right.y = 0.0f;
-		// Screen x moves along the flattened camera up, screen y along the flattened right; both
+		// Screen x moves along the flattened camera right, screen y along the flattened up; both
 		// are projected to the ground so tilt does not change pan speed.
-		Vector3 dir = up.normalized * _Delta.x + right.normalized * _Delta.y;
+		Vector3 dir = right.normalized * _Delta.x + up.normalized * _Delta.y;
 		m_CurPosState.ViewPoint += dir * _DeltaTime;
 		m_MovSpeed = Vector3.zero;
 

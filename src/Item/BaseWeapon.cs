@@ -86,7 +86,7 @@ namespace Item
 			if (Deleted) return false;
 			Mobile m = (Parent as Mobile);
             if (m != null) return IsCanFireFromPoint(m.Position, _target);
-            return true;
+            return false;
         }
         /// <summary>
         /// Is can fire from defined point

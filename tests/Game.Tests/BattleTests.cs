@@ -182,12 +182,18 @@ namespace Game.Tests
 			ConsolePlayer.Host.Execute("drag 500 300 300 300");
 			Play.Wait(1);
 			Assert.Contains("screen (3", Hotseat.Unit(5, 8));
+			// A pan by a screen delta: x goes along the camera's right, flat on the ground.
+			Vector3 before = Viewer.instance.PosState.ViewPoint;
+			Viewer.instance.MoveByControl(new Vector2(1, 0), 1);
+			Vector3 right = Viewer.instance.transform.right;
+			Assert.True(Vector3.Distance(new Vector3(right.x, 0, right.z).normalized, Viewer.instance.PosState.ViewPoint - before) < 0.001f);
 
 			// End turn: the other side sees its own units and, of ours, the launcher at the wall's end.
 			Play.TapOn("style=button_change_turn");
 			Assert.Contains("\"Tap to screen for play opponent team\"", Play.Screen);
 			Play.Tap(512, 300);
-			Assert.True(Selected("-3,8"));
+			// The turn starts with its first unit selected.
+			Assert.True(Selected("-5,8"));
 			string[] units = Hotseat.Lines("Scene/").Where(l => l.Contains(" unit team ") && !l.Contains(" hidden ")).ToArray();
 			Assert.True(units.Length == 7 && units.Count(l => l.Contains("team 1 ")) == 6 && units.Any(l => l.Contains(" at (5, 0, -8) ")), string.Join("\n", units));
 
@@ -227,6 +233,48 @@ namespace Game.Tests
 			Assert.False(router.GetCellsAtRange(c(-4, -8), 1).ContainsKey(c(-3, -8)));
 			// The ground ends at 12.5: no cell beyond it.
 			Assert.Equal(4, router.GetCellsAtRange(c(12, 12), 1).Count);
+
+			// A unit stopped between two cells holds the cell it stands in.
+			Mobile walker = UnityEngine.Object.FindObjectsOfType(typeof(Mobile)).Cast<Mobile>().Single(m => Vector3.Distance(m.Position, new Vector3(-3, 0, -8)) < 0.01f);
+			walker.Move(router.GetCoordAtCell(-3, -6), Vector3.forward);
+			Play.Wait(0.2f);
+			walker.Stop();
+			CellID at = router.GetCellAtCoords(walker.Position);
+			Assert.True(walker.Position.z > -8 && router.RouterMap.GetCellValue(at.x, at.y, true), walker.Position.ToString());
+		}
+
+		[Fact]
+		public void PoolsKeepWhatWaitsAndASceneWithoutPlayersCloses()
+		{
+			using(BotTests.Printed log = new BotTests.Printed()) {
+				Play.Boot();
+				// An action added while none is current waits for the next push.
+				new GameObject("Pool").AddComponent<ActionsPool>();
+				ActionsPool.Add(new Action.GameOver());
+				Assert.Null(ActionsPool.Current);
+
+				// States set for the same time all take effect, in the order they were set.
+				StatesPool<int> states = new StatesPool<int>();
+				List<int> changed = new List<int>();
+				states.changeDelegate = changed.Add;
+				states.set(1);
+				states.set(2);
+				states.add(3, 0);
+				for(int i = 0; i < 3; ++i) {
+					states.update();
+				}
+				Assert.Equal(new[] { 1, 2, 3 }, changed);
+
+				// A scene with no players to set up closes without an error.
+				GameConfig.GameType = GameType.Hotseat;
+				GameConfig.BattleConfig = new Shared.Scripts.Network.BattleConfig();
+				GameObject scene = new GameObject("Scene");
+				scene.AddComponent<Scene>();
+				Play.Wait(0.1f);
+				UnityEngine.Object.Destroy(scene);
+				Play.Wait(0.1f);
+				Assert.DoesNotContain("[error]", log.Text);
+			}
 		}
 
 		[Fact]

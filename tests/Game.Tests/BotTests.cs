@@ -124,13 +124,16 @@ namespace Game.Tests
 				StartBotBattle();
 				Assert.Equal("Manual,AI", MenuTests.Types);
 
-				// The camera follows the bot's units: it looks at one of them while it walks.
-				bool followed = false;
+				// The camera follows the bot's units: it looks at one of them while it walks, over
+				// the whole screen while the player's panel is hidden.
+				bool followed = false, fullScreen = false;
 				BotTurn(() => {
 					Vector3 look = LookedAt();
 					followed |= Units().Any(u => u.Team == 1 && (u.X % 1 != 0 || u.Z % 1 != 0) && Vector3.Distance(new Vector3(u.X, 0, u.Z), look) < 3);
+					fullScreen |= Camera.main.rect.height == 1;
 				});
 				Assert.True(followed);
+				Assert.True(fullScreen);
 
 				// Each unit thinks through its brain: the first one pursues nothing it can see, walks
 				// its full AP (3) towards the cover behind the wall one cell at a time while its state
@@ -148,12 +151,17 @@ namespace Game.Tests
 				Assert.Matches(@"Bot \S+ start from state HeavyTargetSelect\nBot \S+ switch to state AttackState\n\[flurry\] event Fire ID=\d+\nMove to hide point 4,7 from 5,8\n", log.Text);
 				Assert.NotNull(UnitAt(1, 4, 7));
 				Assert.True(UnitAt(0, 5, -8).HP < 100);
+				// It faces back the way it came, toward 5,8.
+				Func<float, float, Mobile> mobile = (x, z) => UnityEngine.Object.FindObjectsOfType(typeof(Mobile)).Cast<Mobile>().Single(m => Vector3.Distance(m.Position, new Vector3(x, 0, z)) < 0.01f);
+				Assert.True(Vector3.Distance(new Vector3(1, 0, 1).normalized, mobile(4, 7).transform.forward) < 0.001f, mobile(4, 7).transform.forward.ToString());
 
 				// From its second turn on a unit keeps its weapon's fire cost (1) back for reaction:
-				// 2 steps on, 1 AP left.
+				// 2 steps on, 1 AP left; one with no more AP than that stays where it is.
+				mobile(-3, 5).MaxAP = 1;
 				BotTurn(() => { });
 				Assert.NotNull(UnitAt(1, -5, 3));
 				Assert.Equal(1, UnitAt(1, -5, 3).AP);
+				Assert.Equal(1, UnitAt(1, -3, 5).AP);
 				Assert.DoesNotContain("[error]", log.Text);
 			}
 		}

@@ -62,12 +62,15 @@ namespace Game.Tests
 			Assert.True(Play.Until(() => Account.instance.WinCount == 3, 2));
 			Assert.Equal(1, Account.instance.LoseCount);
 			Assert.Equal(75f, Account.instance.Rank);
+			// No unfinished battle: the invalid id, which has no start time to show.
+			Assert.Equal("BattleID[] Time none", Account.instance.BattleID.ToString());
 
-			// A new start shows the saved name and password (as one '+' a character).
+			// A new start shows the saved name; the password is not written to the settings file.
+			Assert.DoesNotContain("secret", File.ReadAllText(prefs));
 			Play.BootWithPrefs(prefs, "--server", "127.0.0.1:" + port);
 			string[] fields = Play.Window("style=login_window").Where(l => l.Contains("style=textfield")).ToArray();
 			Assert.Contains("\"bob\"", fields[0]);
-			Assert.Contains("\"++++++\"", fields[1]);
+			Assert.DoesNotContain("\"+", fields[1]);
 		}
 
 		[Fact]

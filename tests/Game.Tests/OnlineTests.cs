@@ -189,6 +189,9 @@ namespace Game.Tests
 			Play.BootWithPrefs(m_Prefs, "--server", "127.0.0.1:" + m_Relay.Port);
 			Shown("style=login_window");
 			Play.Wait(1);
+			// The name is kept, the password is typed again.
+			Play.Tap(549, 410);
+			Play.Type("pass123");
 			Play.Tap(551, 485);
 			Shown("You have incomplete online battle. Do you want complete game?");
 			Play.TapOn("\"Yes\"");

@@ -77,6 +77,12 @@ namespace UnityEngine
 		public static void SetFloat(string _Key, float _Value) { Set(_Key, 'f', _Value.ToString("R", CultureInfo.InvariantCulture)); }
 		public static void SetString(string _Key, string _Value) { Set(_Key, 's', _Value); }
 
+		public static void DeleteKey(string _Key)
+		{
+			Values.Remove(_Key);
+			Save();
+		}
+
 		public static void Save()
 		{
 			List<string> lines = new List<string>();

@@ -113,8 +113,8 @@ namespace Shared.Scripts.Common
             {
                 sb.Append( "P:" + player );
             }
-            // The start time is read as DateTime ticks.
-            sb.Append( "] Time " ).Append( new DateTime( m_StartTime ).ToLongTimeString() );
+            // The start time is read as DateTime ticks; the invalid id's time is none.
+            sb.Append( "] Time " ).Append( IsValid() ? new DateTime( m_StartTime ).ToLongTimeString() : "none" );
 
             return sb.ToString();
         }
