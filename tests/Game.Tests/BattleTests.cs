@@ -39,6 +39,12 @@ namespace Game.Tests
 			return Play.World.Split('\n').FirstOrDefault(l => l.Contains(at) && l.Contains(" unit team "));
 		}
 
+		/// <summary>The unit standing at (_X, 0, _Z).</summary>
+		public static Mobile MobileAt(float _X, float _Z)
+		{
+			return UnityEngine.Object.FindObjectsOfType(typeof(Mobile)).Cast<Mobile>().Single(m => Vector3.Distance(m.Position, new Vector3(_X, 0, _Z)) < 0.01f);
+		}
+
 		public static string[] Lines(string _Prefix) { return Play.World.Split('\n').Where(l => l.StartsWith(_Prefix)).ToArray(); }
 
 		public static void TapUnit(float _X, float _Z) { Play.TapWorld(Unit(_X, _Z) ?? "no unit at " + _X + "," + _Z); }
@@ -235,7 +241,7 @@ namespace Game.Tests
 			Assert.Equal(4, router.GetCellsAtRange(c(12, 12), 1).Count);
 
 			// A unit stopped between two cells holds the cell it stands in.
-			Mobile walker = UnityEngine.Object.FindObjectsOfType(typeof(Mobile)).Cast<Mobile>().Single(m => Vector3.Distance(m.Position, new Vector3(-3, 0, -8)) < 0.01f);
+			Mobile walker = Hotseat.MobileAt(-3, -8);
 			walker.Move(router.GetCoordAtCell(-3, -6), Vector3.forward);
 			Play.Wait(0.2f);
 			walker.Stop();
@@ -281,8 +287,7 @@ namespace Game.Tests
 		public void ArmourTakesMoreInFrontAndHitChanceHalvesWithDistance()
 		{
 			Hotseat.Start("Factory 1");
-			Mobile[] mobiles = UnityEngine.Object.FindObjectsOfType(typeof(Mobile)).Cast<Mobile>().ToArray();
-			Func<float, float, Mobile> at = (x, z) => mobiles.Single(m => m.Position.x == x && m.Position.z == z);
+			Func<float, float, Mobile> at = Hotseat.MobileAt;
 
 			// Both face -z: a shot going +z hits their front; a blast goes through.
 			Func<Mobile, float, float, BulletType, int> hit = (m, x, z, type) => m.Armor.OnHit(new Vector3(x, 0, z), 50, type);

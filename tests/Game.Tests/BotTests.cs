@@ -152,12 +152,12 @@ namespace Game.Tests
 				Assert.NotNull(UnitAt(1, 4, 7));
 				Assert.True(UnitAt(0, 5, -8).HP < 100);
 				// It faces back the way it came, toward 5,8.
-				Func<float, float, Mobile> mobile = (x, z) => UnityEngine.Object.FindObjectsOfType(typeof(Mobile)).Cast<Mobile>().Single(m => Vector3.Distance(m.Position, new Vector3(x, 0, z)) < 0.01f);
-				Assert.True(Vector3.Distance(new Vector3(1, 0, 1).normalized, mobile(4, 7).transform.forward) < 0.001f, mobile(4, 7).transform.forward.ToString());
+				Vector3 facing = Hotseat.MobileAt(4, 7).transform.forward;
+				Assert.True(Vector3.Distance(new Vector3(1, 0, 1).normalized, facing) < 0.001f, facing.ToString());
 
 				// From its second turn on a unit keeps its weapon's fire cost (1) back for reaction:
 				// 2 steps on, 1 AP left; one with no more AP than that stays where it is.
-				mobile(-3, 5).MaxAP = 1;
+				Hotseat.MobileAt(-3, 5).MaxAP = 1;
 				BotTurn(() => { });
 				Assert.NotNull(UnitAt(1, -5, 3));
 				Assert.Equal(1, UnitAt(1, -5, 3).AP);

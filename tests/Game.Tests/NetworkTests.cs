@@ -252,7 +252,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A settings file holding the name and password of the last login.
+		/// A settings file holding the name of the last login and a password, as an older build saved it.
 		/// </summary>
 		static string SavedLogin(string _Name, string _Password)
 		{
